@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class IAPbutton : MonoBehaviour
+{
+    public string itemID_Android;
+    public string itemID_IOS;
+    public string itemID_Standalone;
+
+    public void Purchase()
+    {
+    }
+}
