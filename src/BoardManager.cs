@@ -667,5 +667,5 @@ public class BoardManager : MonoBehaviour {
 }
 
 public enum gemType {
-	water, earth, darkness, fire, light, heart, all
+	water, earth, darkness, fire, light, heart, all, air
 }

@@ -54,7 +54,7 @@ public class CharactersScreen : MonoBehaviour
         OnEnable();
     }
 
-    public void AddAtkBonusValueFromUnit(monsterUnit Unit, bool isAdding)
+    public void AddAtkBonusValueFromUnit(monsterUnit Unit, bool isAdding = true)
     {
         int addValue = (int)Unit.atk_points;
         int hpValue = Unit.hit_points;

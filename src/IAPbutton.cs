@@ -8,5 +8,6 @@ public class IAPbutton : MonoBehaviour
 
     public void Purchase()
     {
+        IAPmanager.Instance.Purchase(this);
     }
 }

@@ -62,6 +62,7 @@ public class Master
         this.masterType = (Enums.MasterType)System.Enum.Parse(typeof(Enums.MasterType), type.ToUpper());
         this.level = level;
         this.maxLevel = maxLevel;
+        this.skill = skill;
         MSkill = MastersManager.Instance.AllMasterSkills.Find(x => x.skill_name == skill);
         this.priceCoins = priceCoins;
         this.priceDiamonds = priceDiamonds;

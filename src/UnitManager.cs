@@ -250,7 +250,7 @@ public class UnitManager : MonoBehaviour {
         GlobalVals.current_inventoryMode = SellMonsterPopup.lastInventoryMode;
     }
 
-    public void LoadInventory(int mode) {
+    public void LoadInventory(int mode = 0) {
         //load the inventory for this user
         inventoryUnits.Clear();
         unitData_OwnedUnits.Clear();

@@ -37,7 +37,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 		while (!DatabaseManager.UserAuthenticated)
 			yield return null;
 
-		while (GlobalVals.currentGameState != GameState.Menu)
+		while (GlobalVals.currentGameState != GameState.MainMenu)
 			yield return null;
 		
 		System.DateTime lastDate = ServerCommunication.CurrentDateTime;	 
@@ -116,7 +116,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 
 	    while(true){
 
-			if (GlobalVals.currentGameState == GameState.Menu)
+			if (GlobalVals.currentGameState == GameState.MainMenu)
 			{
 				System.TimeSpan difference = ServerCommunication.CurrentDateTime.Subtract(oldDate);
 				if(difference.TotalMinutes >= m_minToRecharge)

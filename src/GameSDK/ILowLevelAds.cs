@@ -1,0 +1,9 @@
+namespace GameSDK
+{
+	// An ad network under AdsModule
+	public interface ILowLevelAds
+	{
+		void Init();
+		void Deinit();
+	}
+}
