@@ -47,8 +47,7 @@ namespace Host
             collection.spin = Off(card.AddComponent<SpinFor>());
             collection.spin.SpinSpeed = new Vector3(0f, 0f, 720f);
             collection.spin.AccelDuration = 0.2f;
-            collection.move = Off(card.AddComponent<MoveTo>());
-            collection.move.Curve = Linear();
+            collection.move = Move(card);
             collection.scale = Scale(card, 1f, 0f, false, false);
 
             // GameManager: camera (one screen pixel = one world unit), sounds, timer and popups.
@@ -94,8 +93,7 @@ namespace Host
             comboScript combo = B.Fill(B.Add<comboScript>("Combo", canvas, false));
             combo.pEffect = B.Add<ParticleSystem>("Particles", combo.transform);
             combo.anm_scale = Scale(combo.gameObject, 1f, 1.2f, false, false);
-            combo.exit = Off(combo.gameObject.AddComponent<MoveTo>());
-            combo.exit.Curve = Linear();
+            combo.exit = Move(combo.gameObject);
             board.fx_Combo = combo;
             B.Inspector(board, "m_boardSprite", B.Object("BoardSprite", canvas));
             B.Inspector(board, "m_hideButton", B.Button("BattleButton", canvas, board.ToggleBoard));
@@ -229,6 +227,13 @@ namespace Host
             scale.loop = loop;
             scale.enabled = enabled;
             return scale;
+        }
+
+        static MoveTo Move(GameObject go)
+        {
+            MoveTo move = Off(go.AddComponent<MoveTo>());
+            move.Curve = Linear();
+            return move;
         }
 
         static T Off<T>(T behaviour) where T : Behaviour

@@ -31,8 +31,7 @@ namespace Host
             units = unitManager;
             screens = new List<GameObject>();
 
-            CharactersScreen characters = BuildCharacters();
-            GameObject charactersPage = characters.gameObject;
+            GameObject charactersPage = BuildCharacters().gameObject;
             UnitScreen unitScreen = BuildUnitScreen(charactersPage);
             menScript_FuseUnits fuse = BuildFuse(charactersPage, unitScreen.gameObject);
             menScript_EvolveUnits evolve = BuildEvolve(charactersPage);
@@ -313,7 +312,7 @@ namespace Host
             Switch("Team", page.transform, teamPage, page);
         }
 
-        /// <summary>"Summon" (menScript_SummonUnit): one msSummoningChoice per unit class, and its animation.</summary>
+        /// <summary>"Summon" (menScript_SummonUnit): one msSummoningChoice per unit class, its animation, back to the map.</summary>
         static GameObject BuildSummon()
         {
             GameObject page = Page("Summon");
@@ -333,7 +332,7 @@ namespace Host
             anim.anmObj_card = B.Object("Card", anim.transform, false);
             anim.anmVfx_summon = B.Object("SummonVfx", anim.transform, false);
             summon.anmObjSummoning = anim.gameObject;
-            B.Button("Back", page.transform, () => { menu.ClosePopup(page); menu.GotoMainMenu(); });
+            Switch("Back", page.transform, PageObject("WorldMap"), page);
             return page;
         }
 
@@ -389,7 +388,7 @@ namespace Host
             ms_master_panel panel = B.Fill(panelPage.AddComponent<ms_master_panel>());
             panel.ChangeMasterGO = B.Button("ChangeMaster", panelPage.transform, () => { panelPage.SetActive(false); pages.ChangePageTo("ChangeMaster"); }).gameObject;
             B.Button("Close", panelPage.transform, () => menu.ClosePopup(panelPage));
-            Button open = B.Button("Master", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas);
+            Button open = B.Button("OpenMaster", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas);
             open.gameObject.AddComponent<menScript_switchMenu>();
             OpenMasterScreen opener = open.gameObject.AddComponent<OpenMasterScreen>();
             opener.screen = panelPage;
@@ -472,7 +471,7 @@ namespace Host
                 return day;
             }).ToArray();
             B.Button("Close", t, () => menu.ClosePopup(page));
-            B.Button("DailyRewards", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas, daily.init);
+            B.Button("OpenDailyRewards", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas, daily.init);
             pages.menuPage_DailyRewards = daily;
         }
 

@@ -31,7 +31,9 @@ namespace Host
                     Thread.Sleep((int)(Game.FrameTime * 1000));
                 }
 
-            Console.WriteLine("Monsters Arena: stopped after " + UnityEngine.Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s of game time");
+            string page = ms_PageController.self != null ? ms_PageController.self.currentPage.pageName : string.Empty;
+            Console.WriteLine("Monsters Arena: stopped after " + UnityEngine.Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s of game time, in scene "
+                + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + (page.Length > 0 ? " on page " + page : string.Empty));
         }
     }
 }
