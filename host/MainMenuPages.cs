@@ -258,6 +258,7 @@ namespace Host
             card.stage = Images("Stage", profile.transform, 5);
             card.cardBackgrounds = B.Sprites("card_bg_", Enum.GetValues(typeof(gemType)).Length);
             B.Button("Close", profile.transform, card.ClosePopup);
+            B.Button("ShareFacebook", profile.transform, () => menu.ShareViaFB(profile));
 
             ms_vu_PopUp popup = view.PopUp_Unit = UnitPopup("PopUp_Unit", t);
             popup.PopUp_Profile = profile;

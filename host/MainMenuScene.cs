@@ -102,8 +102,9 @@ namespace Host
             stamina.uiPopup_Stamina = Popup(B.Object("StaminaPopup", canvas, false), "Not enough stamina", stamina.CloseStaminaPopup, ("Refill", stamina.BuyStamina));
             stamina.uiPop_Restored = Popup(B.Object("StaminaRestoredPopup", canvas, false), "Stamina restored", null);
             rewards.uiPopup_GotDiamond = Popup(B.Object("GotDiamondPopup", canvas, false), "You got diamonds!", null);
-            B.Button("ConnectFacebook", upper, rewards.OnLoginSuccessFB);
-            B.Button("ShareFacebook", upper, rewards.OnShareSuccessFB);
+            // the Facebook login button calls back OnLoginSuccessFB; at start the game logs in again if it did before
+            B.Button("ConnectFacebook", upper, () => Facebook.FB.LogIn(rewards.OnLoginSuccessFB));
+            rewards.AutomaticLoginFB();
             menScript_Popup confirm = B.Add<menScript_Popup>("ConfirmPopup", canvas, false);
             confirm.Message = B.Text("Message", confirm.transform);
             B.Button("Yes", confirm.transform, () => menu.CloseConfirm(1));
@@ -137,10 +138,12 @@ namespace Host
                 Button open = B.Button("Menu_" + name, lower);
                 menScript_switchMenu opens = open.gameObject.AddComponent<menScript_switchMenu>();
                 opens.menuToEnable = screen;
+                // the map button goes back to the chapters the rewards summary's way (ms_Rewards.GotoMainMenu, which also
+                // ends the tutorial's "back to the map" waits: select team, evolve), then switches to the map
+                if (name == "WorldMap")
+                    open.onClick.AddListener(rewards.GotoMainMenu);
                 open.onClick.AddListener(opens.Switch);
             }
-            // back to the map also ends the tutorial's "return to the map" waits (select team, evolve)
-            lower.Find("Menu_WorldMap").GetComponent<Button>().onClick.AddListener(ConversationManager.PressedContinueReward);
             Transform store = pages.menuPage_ShopDiamonds != null ? pages.menuPage_ShopDiamonds.transform : currencies;
             freeDiamond.ShopFreeDiamondButton = B.Button("FreeDiamond", store, freeDiamond.SetNetFreeDiamondDateTime, false);
         }
@@ -211,6 +214,8 @@ namespace Host
                 chapter.icon_new = button.GetComponent<Image>();
                 chapter.isMain = kind == "Main";
                 chapter.m_map = map;
+                chapter.m_newMission = B.Sprite("chapter_new");
+                chapter.m_noNewMission = B.Sprite("chapter_done");
                 return chapter;
             }).ToList();
             battles.campaignMainButtons = Chapters(main, "Main");
@@ -237,6 +242,8 @@ namespace Host
             missions.missions = B.Object("MissionList", page, false);
             missions.ChapterButton = MissionButton("ChapterButton", missions.chapters.transform);
             missions.MissionButton = MissionButton("MissionButton", missions.missions.transform);
+            missions.m_missionCompleted = B.Sprite("mission_completed");
+            missions.m_missionFailed = B.Sprite("mission_failed");
             missions.mainmission = MissionInfo("MainMission", page);
             missions.sidemission = MissionInfo("SideMission", page);
             B.Button("Back", page, missions.Back);

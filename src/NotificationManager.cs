@@ -38,13 +38,16 @@ public class NotificationManager : MonoBehaviour {
 
     void RegisterForNotif()
     {
+        Notifications.LocalNotifications.Register();
     }
 
     public void ScheduleLocalNotification(string title, string message, int seconds, int id)
     {
+        Notifications.LocalNotifications.Schedule(id, title, message, seconds);
     }
 
     public void CancelLocalNotification(int id)
     {
+        Notifications.LocalNotifications.Cancel(id);
     }
 }

@@ -95,6 +95,7 @@ public class Tutorial : MonoBehaviour, IComparable
 				Call(step.CallAfter);
 			}
 		}
+		DatabaseManager.self.UpdateUserStats(); // the save keeps the tutorials' progress
 		m_isRunning = false;
 	}
 

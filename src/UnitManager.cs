@@ -144,6 +144,7 @@ public class UnitManager : MonoBehaviour {
 
     public static void SetUnitData() {
         for (int i = 0; i < SaveData_CurrentTeam.Length; i++) {
+            if (i < units_Current.Length && units_Current[i] != null) units_Current[i] = unitData_OwnedUnits.Find(unit => unit.inventoryID == units_Current[i].inventoryID);
             if (i < units_Current.Length && units_Current[i] != null)
                 SaveData_CurrentTeam[i] = units_Current[i].inventoryID;
             else SaveData_CurrentTeam[i] = -1;
@@ -239,8 +240,8 @@ public class UnitManager : MonoBehaviour {
             Inventory standingUnit = DatabaseManager.currentUser.InventoryList.Find(unit => unit.ID == monterUnit.inventoryID);
             if (standingUnit != null) {
                 DatabaseManager.currentUser.RemoveInventory(standingUnit);
-                if (unitData_OwnedUnits.Contains(monterUnit)) {
-                    unitData_OwnedUnits.Remove(monterUnit);
+                if (unitData_OwnedUnits.Exists(unit => unit.inventoryID == monterUnit.inventoryID)) {
+                    unitData_OwnedUnits.RemoveAll(unit => unit.inventoryID == monterUnit.inventoryID);
                 }
             }
         }

@@ -427,9 +427,9 @@ public class battle_TeamUnit : MonoBehaviour
     IEnumerator DoMultipleAttacks(int Count)
     {
         battle_EnemyUnit eUnit = BATTLEmanager.GetTarget();
-        AttackValue = Unit.atk_points;
         for (int i = 0; i < Count; i++)
         {
+            AttackValue = Unit.atk_points;
             DoAttack(eUnit, 0);
 
             yield return new WaitForSeconds(0.25f);

@@ -314,7 +314,7 @@ public class menScript_FuseUnits : MonoBehaviour
             // Find unit we are upgrading and store it
             monsterUnit processedUnit = UnitManager.inventoryUnits.Find(delegate (monsterUnit unit)
             {
-                return unit.unitID == unit_Ingredients[0].unit.unitID;
+                return unit.inventoryID == unit_Ingredients[0].unit.inventoryID;
             });
 
             // Set packed data values
@@ -358,7 +358,7 @@ public class menScript_FuseUnits : MonoBehaviour
 
             if (statGain_Lvl > 0)
             {
-                if (unit_Ingredients[0].unit.Level == unit_Ingredients[0].unit.MaxLevel)
+                if (processedUnit.Level == processedUnit.MaxLevel)
                 {
                     UIPop_LevelUpMax.Portrait.sprite = unit_Ingredients[0].unit.GetMenuIcon();
                     UIPop_LevelUpMax.Name.text = unit_Ingredients[0].unit.Name;

@@ -86,6 +86,7 @@ public class menScript_mainMenu : MonoBehaviour
 
     public void ShareViaFB(ms_vu_PopUp profile)
     {
+        Facebook.FB.Share(profile.Unit.Name, PAGEmanager.uiMenu_Summary.GetComponent<ms_Rewards>().OnShareSuccessFB);
     }
 
     public void UpdateLeader()

@@ -368,6 +368,8 @@ public class ms_Rewards : MonoBehaviour
 
     public void AutomaticLoginFB()
     {
+        if (PlayerPrefs.GetInt("Social.FB.AutomaticLogin") == 1)
+            Facebook.FB.LogIn(OnLoginSuccessFB);
     }
 
     public static void ShowVideo()
