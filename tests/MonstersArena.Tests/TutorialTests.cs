@@ -1,7 +1,6 @@
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -66,19 +65,6 @@ namespace Tests
                 Play.Click(summary.gameObject, shown + "/Close");
             }
             Play.Click(summary.gameObject, "Continue");
-        }
-
-        /// <summary>Drags one unit button onto another as the event system does: begin, drag over, drop, end.</summary>
-        static void Drag(UnitSelecting from, UnitSelecting to)
-        {
-            PointerEventData pointer = new PointerEventData(EventSystem.current);
-            Drag_N_Drop dragged = from.GetComponent<Drag_N_Drop>();
-            dragged.OnBeginDrag(pointer);
-            Input.mousePosition = to.transform.position;
-            dragged.OnDrag(pointer);
-            to.GetComponent<Dropper>().OnDrop(pointer);
-            dragged.OnEndDrag(pointer);
-            Engine.Step(Game.FrameTime);
         }
 
         static void Home(string page)
@@ -148,7 +134,7 @@ namespace Tests
             Say("This is your team");
             Say("Drag the monster you caught");
             CharactersScreen team = Play.Page("Characters").GetComponent<CharactersScreen>();
-            Drag(team.UnitsGrid.GetComponentsInChildren<UnitSelecting>().First(slot => slot.unit != null && slot.unit != UnitManager.units_Current[0]), team.currentUnitsImages[1]);
+            Play.DragUnit(team.UnitsGrid.GetComponentsInChildren<UnitSelecting>().First(slot => slot.unit != null && slot.unit != UnitManager.units_Current[0]), team.currentUnitsImages[1]);
             Say("Well done");
             Say("mix your colors");
             Say("back to the map");

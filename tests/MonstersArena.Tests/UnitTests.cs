@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -75,19 +74,6 @@ namespace Tests
             return screen.UnitsGrid.GetComponentsInChildren<UnitSelecting>().First(button => button.unit.inventoryID == inventoryID);
         }
 
-        /// <summary>Drags one unit button onto another as the event system does: begin, drag over, drop, end.</summary>
-        static void Drag(UnitSelecting from, UnitSelecting to)
-        {
-            PointerEventData pointer = new PointerEventData(EventSystem.current);
-            Drag_N_Drop dragged = from.GetComponent<Drag_N_Drop>();
-            dragged.OnBeginDrag(pointer);
-            Input.mousePosition = to.transform.position;
-            dragged.OnDrag(pointer);
-            to.GetComponent<Dropper>().OnDrop(pointer);
-            dragged.OnEndDrag(pointer);
-            Engine.Step(Game.FrameTime);
-        }
-
         /// <summary>Clicks a unit on the characters screen and waits for its unit screen.</summary>
         static UnitScreen OpenUnit(UnitSelecting button)
         {
@@ -121,13 +107,13 @@ namespace Tests
             Assert.Equal(new[] { 1005 }, screen.UnitsGrid.GetComponentsInChildren<UnitSelecting>().Select(b => b.unit.inventoryID));
             Assert.Equal(new[] { "300", "20", "20", "20", "20", "20", "6/25" }, screen.Attributes.Select(a => a.valueText.text));
 
-            Drag(Grid(screen, 1005), Slot(screen, 1));
+            Play.DragUnit(Grid(screen, 1005), Slot(screen, 1));
             Assert.Equal("1000|1005|1002|1003|1004|", SavedTeam());
             screen = Characters();
             Assert.Equal(1005, Slot(screen, 1).unit.inventoryID);
             Assert.Equal(1001, Grid(screen, 1001).unit.inventoryID);
 
-            Drag(Slot(screen, 2), Slot(screen, 1));
+            Play.DragUnit(Slot(screen, 2), Slot(screen, 1));
             Assert.Equal("1000|1002|1005|1003|1004|", SavedTeam());
 
             // team edit: leader skill and stats, replace a member, remove a member
@@ -322,7 +308,7 @@ namespace Tests
 
             Menu("Characters");
             CharactersScreen screen = Characters();
-            Drag(Grid(screen, 1007), Slot(screen, 1));
+            Play.DragUnit(Grid(screen, 1007), Slot(screen, 1));
             evolve = EvolveFromUnitScreen(0);
             Play.Click(evolve.gameObject, "Evolve");
             Assert.True(Play.Page("NomoreCoinsPopup").activeInHierarchy);
