@@ -452,7 +452,7 @@ namespace Host
             Notification("GeneralNotifications", settings.Toggle_notif_general);
         }
 
-        /// <summary>"DailyRewards": five days, claim, close; a home button shows it (DailyRewards.init).</summary>
+        /// <summary>"DailyRewards": five days, claim, close; the page controller shows it when its day has come (DailyRewards.init).</summary>
         static void BuildDailyRewards()
         {
             GameObject page = Page("DailyRewards");
@@ -472,7 +472,6 @@ namespace Host
                 return day;
             }).ToArray();
             B.Button("Close", t, () => menu.ClosePopup(page));
-            B.Button("OpenDailyRewards", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas, daily.init);
             pages.menuPage_DailyRewards = daily;
         }
 

@@ -114,7 +114,7 @@ public class DailyRewards : MonoBehaviour
 		
 		int DaysLogged;
 		DatabaseManager.currentUser.GetProperty("DaysLogged", out DaysLogged);
-		DatabaseManager.currentUser.AddProperty("DaysLogged", DaysLogged+1);
+		DatabaseManager.currentUser.AddProperty("DaysLogged", DaysLogged % rewardDays.Length + 1);
 		
 		DatabaseManager.self.UpdateUserProfile();
 		

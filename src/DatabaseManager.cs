@@ -246,7 +246,8 @@ public class DatabaseManager : MonoBehaviour
         masterIds.RemoveAt(masterIds.Count - 1);
         foreach (string iD in masterIds)
         {
-            MastersManager.SaveData_EarnedMasters.Add(int.Parse(iD));
+            if (!MastersManager.SaveData_EarnedMasters.Contains(int.Parse(iD)))
+                MastersManager.SaveData_EarnedMasters.Add(int.Parse(iD));
         }
         // ~Masters
 

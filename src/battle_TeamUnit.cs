@@ -45,6 +45,8 @@ public class battle_TeamUnit : MonoBehaviour
         else
             SkillCooldown = 0;
 
+        InitMastersSkills();
+
         base_AtkPoints = Unit.atk_points;
 
         if (BATTLEmanager.skillActive_DragonRage)
@@ -58,8 +60,6 @@ public class battle_TeamUnit : MonoBehaviour
 
         if (BATTLEmanager.skillActive_AncenstralFury)
             base_AtkPoints *= 1.5f;
-
-        InitMastersSkills();
 
         initialized = true;
 

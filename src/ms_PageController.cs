@@ -117,6 +117,11 @@ public class ms_PageController : MonoBehaviour {
 				ms_Rewards.ShowVideo ();
 
 			HomeScreen_Main.SetActive (true);
+
+			string rewardDate;
+			DatabaseManager.currentUser.GetProperty ("RewardDate", out rewardDate);
+			if (System.DateTime.Parse (rewardDate) <= ServerCommunication.CurrentDateTime)
+				menuPage_DailyRewards.init ();
 		}
 	}
 

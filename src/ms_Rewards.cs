@@ -91,6 +91,8 @@ public class ms_Rewards : MonoBehaviour
                 {
                     spd = foundXP * 0.1f;
                 }
+                if (spd > ExpEarned)
+                    spd = ExpEarned;
                 XP += spd;
                 ExpEarned -= spd;
 
@@ -161,7 +163,7 @@ public class ms_Rewards : MonoBehaviour
                     continue;
                 }
 
-                monsterUnit processedUnit = UnitManager.unitData_OwnedUnits.Find(unit => unit.unitID == UnitManager.units_Current[i].unitID);
+                monsterUnit processedUnit = UnitManager.unitData_OwnedUnits.Find(unit => unit.inventoryID == UnitManager.units_Current[i].inventoryID);
 
                 //must not have gotten found, shouldnt be possible, but just in case monster not registered.
                 if (processedUnit == null)
@@ -170,7 +172,7 @@ public class ms_Rewards : MonoBehaviour
                 }
 
                 monsterUnit baseUnit = UNITmanager.AllUnits.Find(unit => unit.unitID == processedUnit.unitID);
-                ExpToNextLevel = baseUnit.ExpForTheNextLevel();
+                ExpToNextLevel = UnitManager.GetNxtLvlXP(processedUnit);
 
                 if (teamExpEarned[i] >= 0)
                     processedUnit.Experience += teamExpEarned[i];
@@ -220,7 +222,7 @@ public class ms_Rewards : MonoBehaviour
         if (ConversationManager.TutorialCompleted)
         {
             UpdateCampaignProgress();
-            GlobalVals.ExpEarned = (int)XP;
+            GlobalVals.ExpEarned = Mathf.RoundToInt(XP);
             GlobalVals.CoinsFound += CoinsFound;
 
             GlobalVals.Diamonds += Diamonds;

@@ -160,7 +160,7 @@ namespace Tests
         }
 
         // 3 gems = attack, each more gem +0.5625 of it, combos add up, 5+ hit every enemy; the leader's team type
-        // (earth) x1.5, x2.5 at evolveStage 3.
+        // (earth) x1.5, x2.5 at evolveStage 3; the master's W-Aura raises the water member's attack x1.5.
         [Fact]
         public void AttacksArePreparedByGemCountComboAndLeaderType() => Sandbox.Run(Attacks);
 
@@ -172,8 +172,8 @@ namespace Tests
             Break(2.2f, "wedflw", "dflhww", "lhwedw", "weeeee", "dwwwwe");
             Assert.Equal(3, BoardManager.comboCount);
             battle_TeamUnit[] team = battle.battle_teamUnits;
-            Assert.Equal((63.75f, 31.25f, 0f, 106.25f), (team[0].AttackValue, team[1].AttackValue, team[2].AttackValue, team[3].AttackValue));
-            Assert.Equal("31", team[1].counterAttack.text);
+            Assert.Equal((63.75f, 46.875f, 0f, 106.25f), (team[0].AttackValue, team[1].AttackValue, team[2].AttackValue, team[3].AttackValue));
+            Assert.Equal("46", team[1].counterAttack.text);
             EndOfTurn();
             string[] hits = other.GetComponentsInChildren<Text>(true).Select(text => text.text).ToArray();
             Assert.Contains("63", hits);

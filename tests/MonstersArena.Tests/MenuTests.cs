@@ -118,10 +118,7 @@ namespace Tests
 
         static void DailyRewardsClaim()
         {
-            Play.Start(Veteran(100, 0, user => user.AddProperty("DaysLogged", 3)));
-            Home();
-            Play.Click(ms_PageController.self.HomeScreen_Main, "OpenDailyRewards");
-            DailyRewards daily = Play.Page("DailyRewards").GetComponent<DailyRewards>();
+            DailyRewards daily = OpenDailyRewards(3, 100);
             Assert.True(daily.gameObject.activeInHierarchy);
             Assert.Equal(new[] { "500", "1000", "1500", "2000", "3000" }, daily.rewardDays.Select(day => day.slotText[0].text));
             Assert.Equal(new[] { "0", "0", "0", "1", "2" }, daily.rewardDays.Select(day => day.slotText[1].text));
@@ -137,6 +134,11 @@ namespace Tests
             saved.GetProperty("RewardDate", out string date);
             Assert.Equal(ServerCommunication.CurrentDateTime.AddDays(1).ToLongDateString(), date);
             Assert.Equal((1600, 1, 4), (SavedInt("Coins"), SavedInt("StamFills"), SavedInt("DaysLogged")));
+
+            // back on the menu the next day's reward is not offered yet
+            Play.Click(daily.gameObject, "Close");
+            ReturnToMenu();
+            Assert.False(daily.gameObject.activeSelf);
             Play.NoErrors();
         }
 
@@ -158,6 +160,7 @@ namespace Tests
             Play.NoErrors();
         }
 
+        // after the fifth day the days start again at the first
         static void LastDay()
         {
             DailyRewards daily = OpenDailyRewards(5);
@@ -165,16 +168,33 @@ namespace Tests
             Assert.Equal(new[] { true, true, true, true, false }, daily.rewardDays.Select(day => day.tick.enabled));
             Play.Click(daily.gameObject, "Claim");
             Assert.Equal((3000, 2, 1), (GlobalVals.CoinsFound, GlobalVals.Diamonds, GlobalVals.StaminaRefills));
-            Assert.Equal(6, SavedInt("DaysLogged"));
+            Assert.Equal(1, SavedInt("DaysLogged"));
+
+            Play.Click(daily.gameObject, "Close");
+            DatabaseManager.currentUser.AddProperty("RewardDate", DateTime.Now.ToLongDateString());
+            ReturnToMenu();
+            Assert.True(daily.gameObject.activeSelf);
+            Assert.True(daily.rewardDays[0].days[1].enabled);
             Play.NoErrors();
         }
 
-        static DailyRewards OpenDailyRewards(int daysLogged)
+        /// <summary>A veteran whose daily reward's day has come: the page shows by itself on the home screen.</summary>
+        static DailyRewards OpenDailyRewards(int daysLogged, int coins = 0)
         {
-            Play.Start(Veteran(0, 0, user => user.AddProperty("DaysLogged", daysLogged)));
+            Play.Start(Veteran(coins, 0, user =>
+            {
+                user.AddProperty("DaysLogged", daysLogged);
+                user.AddProperty("RewardDate", DateTime.Now.ToLongDateString());
+            }));
             Home();
-            Play.Click(ms_PageController.self.HomeScreen_Main, "OpenDailyRewards");
             return Play.Page("DailyRewards").GetComponent<DailyRewards>();
+        }
+
+        static void ReturnToMenu()
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+            Play.Wait(1);
+            Home();
         }
 
         // ---- 18. Free diamond and ads

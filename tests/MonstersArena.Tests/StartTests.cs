@@ -71,7 +71,8 @@ namespace Tests
             GlobalVals.CoinsFound += 100;
             DatabaseManager.self.UpdateUserProfile();
             Play.Saved().GetProperty("Coins", out int coins);
-            Assert.Equal(1334, coins);
+            Play.Saved().GetProperty("SaveData_EarnedMasters", out string masters);
+            Assert.Equal((1334, "1|2|3|4|5|6|7|8|9|10|"), (coins, masters));
             string local = Path.Combine(Play.Folder, DatabaseManager.m_saveFileName);
             Assert.Equal(File.ReadAllBytes(local), File.ReadAllBytes(Path.Combine(Play.Folder, "server", DatabaseManager.m_saveFileName)));
             Play.NoErrors();
