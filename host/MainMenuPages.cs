@@ -374,9 +374,12 @@ namespace Host
             Transform t = page.transform;
             menScript_Shop shop = page.AddComponent<menScript_Shop>();
             shop.nomoregems = PageObject("NomoregemsPopup");
-            shop.uiPopup_Stamina = Popup("StaminaRefillPopup", t, ("Refill", shop.BuyStamina));
+            // "refill stamina?": Refill answers yes (as the confirm popup's Yes), close answers no; each closes the popup
+            shop.uiPopup_Stamina = Popup("StaminaRefillPopup", t, ("Refill", () => { menu.CloseConfirm(1); shop.BuyStamina(); menu.ClosePopup(shop.uiPopup_Stamina); }));
+            shop.uiPopup_Stamina.transform.Find("Close").GetComponent<Button>().onClick.AddListener(() => menu.CloseConfirm(0));
             shop.popupRestoreStamina = Popup("StaminaRestoredPopup", t);
-            GameObject capacity = Popup("UnitCapacityPopup", t, ("Buy", shop.BuyUnitCapacity));
+            GameObject capacity = null;
+            capacity = Popup("UnitCapacityPopup", t, ("Buy", () => { shop.BuyUnitCapacity(); menu.ClosePopup(capacity); }));
             B.Button("StaminaRefill", t, () => shop.uiPopup_Stamina.SetActive(true));
             B.Button("UnitCapacity", t, () => capacity.SetActive(true));
             Switch("Diamonds", t, buyGems, page);
@@ -387,7 +390,13 @@ namespace Host
         {
             GameObject panelPage = Page("MasterPanel");
             ms_master_panel panel = B.Fill(panelPage.AddComponent<ms_master_panel>());
-            panel.ChangeMasterGO = B.Button("ChangeMaster", panelPage.transform, () => { panelPage.SetActive(false); pages.ChangePageTo("ChangeMaster"); }).gameObject;
+            // the change begins at the panel: MasterUIShop.UseMaster switches back to it (the page's previousLocalPage)
+            panel.ChangeMasterGO = B.Button("ChangeMaster", panelPage.transform, () =>
+            {
+                panelPage.SetActive(false);
+                pages.ChangePageTo("ChangeMaster");
+                pages.currentPage.previousLocalPage = panelPage;
+            }).gameObject;
             B.Button("Close", panelPage.transform, () => menu.ClosePopup(panelPage));
             Button open = B.Button("OpenMaster", pages.HomeScreen_Main != null ? pages.HomeScreen_Main.transform : canvas);
             open.gameObject.AddComponent<menScript_switchMenu>();
@@ -423,7 +432,8 @@ namespace Host
                 PrefabClick.Bind(button, click);
                 return button.gameObject;
             }
-            master.ButtonUse = MasterButton("Use", shop => shop.UseMaster(), false);
+            // after Use, the home screen and its menus are back as after the page's own Close
+            master.ButtonUse = MasterButton("Use", shop => { shop.UseMaster(); pages.ChangePageTo("menu_main"); pages.ShowMenus(false); }, false);
             master.ButtonBuy = MasterButton("Buy", shop => shop.BuyMaster());
             MasterButton("Info", shop => shop.ShowMasterInfo());
             change.masterUIPrefab = prefab;

@@ -43,6 +43,8 @@ namespace Host
             ms_AdRewardTracker freeDiamond = root.AddComponent<ms_AdRewardTracker>();
             SocialManager social = root.AddComponent<SocialManager>();
             units.allTypes_sprites = B.Sprites("type_", Enum.GetValues(typeof(gemType)).Length);
+            units.allSkills_sprites = new CSVMap(typeof(skillData)).loadCsvFromFile("unit&masterSkills").Cast<skillData>()
+                .SkipLast(1).Select(skill => B.Sprite(skill.skill_icon)).ToList();
 
             canvas = B.Object("Canvas", root.transform).transform;
             GameObject menuObject = B.Object("MainMenu", canvas);

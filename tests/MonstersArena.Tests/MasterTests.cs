@@ -40,6 +40,15 @@ namespace Tests
             Play.Click(fortuna.ButtonUse.GetComponent<Button>());
             Assert.Equal("Fortuna", MastersManager.Instance.currentMaster.name);
 
+            // back on the master panel, showing the master now in use, over the home screen and its menus
+            Play.Wait(0.5f);
+            Assert.True(panel.activeInHierarchy);
+            Assert.Equal(("Fortuna", "2", "menu_main"), (shown.Name.text, shown.LvLinfo.text, ms_PageController.self.currentPage.pageName));
+            Assert.Equal(Vector3.zero, ms_PageController.self.MenuLower.transform.localPosition);
+            Play.Click(panel, "Close");
+            Play.Click(ms_PageController.self.HomeScreen_Main, "MenuLower/Menu_WorldMap");
+            Assert.True(menScript_mainMenu.self.uiObj_ChapterSelect.activeInHierarchy);
+
             User saved = Play.Saved();
             saved.GetProperty("Leader", out int leader);
             saved.GetProperty("Coins", out int coins);

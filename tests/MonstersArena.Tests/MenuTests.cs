@@ -76,6 +76,28 @@ namespace Tests
             Play.NoErrors();
         }
 
+        // the shop's "refill stamina?": with no refills left, Refill answers yes and a diamond is spent; its close answers no
+        [Fact]
+        public void TheShopsStaminaRefillAnswersYesAndItsCloseNo() => Sandbox.Run(ShopStamina);
+
+        static void ShopStamina()
+        {
+            Play.Start(Veteran(0, 2, user => user.AddProperty("Stamina", 2)));
+            Home();
+            Play.Click(ms_PageController.self.MenuLower.gameObject, "Menu_Shop");
+            menScript_Shop shop = Play.Page("Shop").GetComponent<menScript_Shop>();
+            Play.Click(shop.gameObject, "StaminaRefill");
+            Play.Click(shop.uiPopup_Stamina, "Refill");
+            Assert.Equal((49, 1), (ms_StaminaTracker.CurrentStamina, GlobalVals.Diamonds));
+            Assert.True(shop.popupRestoreStamina.activeSelf && !shop.uiPopup_Stamina.activeSelf);
+            Assert.Equal((49, 1), (SavedInt("Stamina"), SavedInt("Diamonds")));
+
+            Play.Click(shop.gameObject, "StaminaRefill");
+            Play.Click(shop.uiPopup_Stamina, "Close");
+            Assert.Equal(0, GlobalVals.ConfirmationChoice);
+            Play.NoErrors();
+        }
+
         [Fact]
         public void StaminaGrowsOnlyByWholeStepsOfTenMinutesUpToTheMaximum()
         {

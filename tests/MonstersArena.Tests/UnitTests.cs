@@ -158,7 +158,7 @@ namespace Tests
             Menu("Characters");
             UnitScreen unit = OpenUnit(Slot(Characters(), 0));
             Assert.Equal(("Powerful", "20", "60", "LVL 1", "0/41"), (unit.ClassText.text, unit.AttBonusText.text, unit.HPText.text, unit.UnitLevel.text, unit.HPinfo.text));
-            Assert.Equal("Tsunami", unit.skillUnit_Name.text);
+            Assert.Equal(("Tsunami", true, "skill_tsunami"), (unit.skillUnit_Name.text, unit.skillUIObjects[0].activeSelf, unit.skillUnitIcon.sprite?.name));
             Assert.Equal((true, false), (unit.NextEvolutionsImages[0].gameObject.activeSelf, unit.NextEvolutionsImages[1].gameObject.activeSelf));
             Assert.Equal((true, true, true), (unit.m_fuseButton.interactable, unit.m_evolveButton.interactable, unit.m_sell.interactable));
             Play.NoErrors();
@@ -466,7 +466,7 @@ namespace Tests
             Play.Click(shop, "UnitCapacity");
             Play.Click(shop, "UnitCapacityPopup/Buy");
             Play.Saved().GetProperty("UnitCapacity", out int capacity);
-            Assert.Equal((20, 0), (capacity, GlobalVals.Diamonds));
+            Assert.Equal((20, 0, false), (capacity, GlobalVals.Diamonds, shop.transform.Find("UnitCapacityPopup").gameObject.activeSelf));
 
             // without diamonds the diamonds store opens
             Menu("Summon");
