@@ -97,7 +97,7 @@ namespace Host
             Page("NewUser", canvas); // MainMenuPages puts the register form on it
             GameObject noGems = Page("NomoregemsPopup", canvas), noCoins = Page("NomoreCoinsPopup", canvas);
             Popup(noGems, "Not enough diamonds", null, ("BuyDiamonds", () => pages.ShowStore_Diamonds(noGems)));
-            freeDiamond.PopInsufficient_FreeDiamond = B.Button("FreeDiamond", noGems.transform, freeDiamond.SetNetFreeDiamondDateTime, false);
+            freeDiamond.PopInsufficient_FreeDiamond = B.Button("FreeDiamond", noGems.transform, freeDiamond.ShowFreeDiamondVideo, false);
             Popup(noCoins, "Not enough coins", null, ("Shop", () => pages.ShowStore_Diamonds(noCoins)));
 
             // popups
@@ -147,7 +147,7 @@ namespace Host
                 open.onClick.AddListener(opens.Switch);
             }
             Transform store = pages.menuPage_ShopDiamonds != null ? pages.menuPage_ShopDiamonds.transform : currencies;
-            freeDiamond.ShopFreeDiamondButton = B.Button("FreeDiamond", store, freeDiamond.SetNetFreeDiamondDateTime, false);
+            freeDiamond.ShopFreeDiamondButton = B.Button("FreeDiamond", store, freeDiamond.ShowFreeDiamondVideo, false);
         }
 
         /// <summary>An inactive page registered in ms_PageController.UIPages under its object's name.</summary>
@@ -311,6 +311,7 @@ namespace Host
             card.label = B.Text("Label", unitButton.transform);
             rewards.UnitButton = unitButton;
             rewards.bttnContinue = B.Button("Continue", summary, rewards.GotoMainMenu).gameObject;
+            rewards.bttnContinue.GetComponent<Button>().onClick.AddListener(rewards.ShowVideoAd);
             rewards.uiPopup_Levelup = Popup(B.Object("LevelUpPopup", summary, false), "Level up!", null);
             rewards.uiPopup_InventorySpace = Popup(B.Object("InventorySpacePopup", summary, false), "Your inventory is full", null, ("Discard", rewards.DiscardUnits));
             rewards.uiPopup_LevelupUnit = UnitPopup("UnitLevelUpPopup", summary);

@@ -1,4 +1,5 @@
 using GameSDK;
+using UnityEngine.Events;
 
 /// <summary>
 /// The game's video ads, over the SDK's ads module.
@@ -45,5 +46,15 @@ public class AdsManager
     public void PrepareVideoAd()
     {
         m_adsModule.FetchVideo();
+    }
+
+    /// <summary>
+    /// Shows the rewarded video (the free diamond); onWatched is called once it was watched to the end.
+    /// </summary>
+    public void ShowFreeVideo(UnityAction onWatched)
+    {
+        UnityEvent watched = new UnityEvent();
+        watched.AddListener(onWatched);
+        m_adsModule.ShowIncentivized(watched);
     }
 }

@@ -62,6 +62,15 @@ public class ms_AdRewardTracker : MonoBehaviour
         }
     }
 
+    public void ShowFreeDiamondVideo()
+    {
+        AdsManager.Instance.ShowFreeVideo(() =>
+        {
+            GlobalVals.Diamonds++;
+            SetNetFreeDiamondDateTime();
+        });
+    }
+
     public void SetNetFreeDiamondDateTime()
     {
         PopInsufficient_FreeDiamond.interactable = false;

@@ -28,7 +28,7 @@ namespace GameSDK
 		
 		public void Init()
 		{
-			CurentLowLevelAds = null;
+			CurentLowLevelAds = new NetworkAds { OnIncentivize = OnIncentivize };
 
 			if (CurentLowLevelAds != null)
 				CurentLowLevelAds.Init();
@@ -101,28 +101,40 @@ namespace GameSDK
 		
 		#region Incentivize
 		public void FetchIncentivize(UnityEvent onFetchSuccessfully = null, UnityEvent onFetchFailed = null)
-		{}
+		{
+			m_Incentivize_OnFetchSuccessfully = onFetchSuccessfully;
+			m_Incentivize_OnFetchFailed = onFetchFailed;
+			CurentLowLevelAds.FetchIncentivize();
+		}
 		
 		public bool IsIncentivizeAvailable()
 		{
-			return false;
+			return CurentLowLevelAds.IsIncentivizeAvailable();
 		}
 		
 		public void ShowIncentivized(UnityEvent OnResultComplete = null, UnityEvent OnResultInComplete = null)
-		{}
+		{
+			m_Incentivize_OnResultComplete = OnResultComplete;
+			m_Incentivize_OnResultInComplete = OnResultInComplete;
+			CurentLowLevelAds.ShowIncentivized();
+		}
 		#endregion
 		
 		#region Video	
 		public bool IsVideoAvailable()
 		{
-			return false;
+			return CurentLowLevelAds.IsVideoAvailable();
 		}
 		
 		public void ShowVideo()
-		{}
+		{
+			CurentLowLevelAds.ShowVideo();
+		}
 		
 		public void FetchVideo()
-		{}
+		{
+			CurentLowLevelAds.FetchVideo();
+		}
 		#endregion
 		#endregion
 

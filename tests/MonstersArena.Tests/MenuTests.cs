@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Ads;
 using Billing;
 using Facebook;
 using Notifications;
@@ -230,14 +231,17 @@ namespace Tests
             Home();
             Play.Until(() => GlobalVals.FreeDiamondAvailable, "the free diamond");
             ms_AdRewardTracker tracker = ms_AdRewardTracker.instance;
-            // no ad network: no free video, so its buttons stay hidden
-            Assert.False(AdsManager.IsFreeVideoAvailable);
-            Assert.False(tracker.ShopFreeDiamondButton.gameObject.activeSelf || tracker.PopInsufficient_FreeDiamond.gameObject.activeSelf);
+            // "Not enough diamonds" (a summon without them) and the diamonds store offer the free diamond's video
+            Play.Click(ms_PageController.self.MenuLower.gameObject, "Menu_Summon");
+            Play.Click(Play.Page("Summon"), "Option0");
+            Assert.True(tracker.PopInsufficient_FreeDiamond.gameObject.activeInHierarchy && tracker.ShopFreeDiamondButton.gameObject.activeSelf);
 
             DateTime next = ServerCommunication.CurrentDateTime.AddHours(3);
-            tracker.SetNetFreeDiamondDateTime();
+            Play.Click(tracker.PopInsufficient_FreeDiamond);
+            Assert.Equal(new[] { "incentivized" }, AdNetwork.Shown);
+            Assert.Equal((1, 1), (GlobalVals.Diamonds, SavedInt("Diamonds")));
             Assert.False(GlobalVals.FreeDiamondAvailable);
-            Assert.False(tracker.ShopFreeDiamondButton.interactable || tracker.PopInsufficient_FreeDiamond.interactable);
+            Assert.False(tracker.ShopFreeDiamondButton.gameObject.activeSelf || tracker.PopInsufficient_FreeDiamond.gameObject.activeSelf);
             User saved = Play.Saved();
             saved.GetProperty("NextDiamondDateTime", out string date);
             Assert.InRange((DateTime.Parse(date).TimeOfDay - next.TimeOfDay).Duration().TotalSeconds, 0, 5);
@@ -254,7 +258,7 @@ namespace Tests
         static void DiamondInAnHour()
         {
             FreeDiamondChecked(DateTime.Now.AddHours(1));
-            Assert.False(GlobalVals.FreeDiamondAvailable);
+            Assert.False(GlobalVals.FreeDiamondAvailable || ms_AdRewardTracker.instance.ShopFreeDiamondButton.gameObject.activeSelf);
             Assert.InRange(ms_AdRewardTracker.TimeToNextDiamond.TotalMinutes, 55, 60);
         }
 

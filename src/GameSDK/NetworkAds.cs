@@ -1,0 +1,7 @@
+namespace GameSDK
+{
+	// The ad network (Ads.AdNetwork) as AdsModule's ILowLevelAds
+	public class NetworkAds : Ads.AdNetwork, ILowLevelAds
+	{
+	}
+}
