@@ -131,7 +131,7 @@ public class BoardManager : MonoBehaviour {
 				break;
 		}
 
-		if(comboCount == 0){
+		if(comboCount == 1){
 			GlobalVals.currentGameState = GameState.Attacking;
 		}
 	}
@@ -650,7 +650,8 @@ public class BoardManager : MonoBehaviour {
 				
 				if(isSame){
 					for(int x = 0; x < ver.Count;x++){
-						hintMove.Add(ver[x]);
+						if(!hintMove.Contains(ver[x]))
+							hintMove.Add(ver[x]);
 					}
 				}
 

@@ -703,7 +703,7 @@ public class ConversationManager : MonoBehaviour
 		GameManager.self._CanMoveGems  = true;
 		GameManager.self.BOARDmanager.HideBoardBy(true);
 		GameManager.self.BOARDmanager.BlockHideButton(false);
-		UnloadVideoGem(LoadGemVideo(gemType.heart,true));
+		UnloadVideoGem(LoadGemVideo(UnitManager.units_Current[0].Type,false));
 		HideMask(4);
 		MonstersCantDie = false;
 		PauseCD = false;

@@ -67,14 +67,14 @@ public class AlphaTo : MonoBehaviour
             yield return null;
         }
 
+        playing = false;
+
         if (loop)
         {
             StartCoroutine(Fade());
         }
         else if (disableAfter)
             this.enabled = false;
-
-        playing = false;
     }
 
     IEnumerator RewindFade()
@@ -94,14 +94,14 @@ public class AlphaTo : MonoBehaviour
             yield return null;
         }
 
+        playing = false;
+
         if (loop)
         {
             StartCoroutine(RewindFade());
         }
         else if (disableAfter)
             this.enabled = false;
-
-        playing = false;
     }
 }
 
@@ -139,7 +139,7 @@ public class CurveTo : MonoBehaviour
         float curveX = 0;
         float curveY = 0;
 
-        while (Perc < Duration)
+        while (Perc < 1)
         {
             float timeSinceStarted = Time.time - _lerpStartTime;
             Perc = timeSinceStarted / Duration;

@@ -32,7 +32,7 @@ public class ScaleEffectBackground : MonoBehaviour {
 			yield return null;
 		}
 	
-		while(selfTransf.localScale.x+0.05f > _minSize.x)
+		while(selfTransf.localScale.x-0.05f > _minSize.x)
 		{
 			selfTransf.localScale = Vector3.Lerp(selfTransf.localScale,_minSize,Time.deltaTime*speed);
 			yield return null;

@@ -61,7 +61,7 @@ public class avatar_naomi : MonoBehaviour {
     }
 
     IEnumerator ReturnToLastState(Sprite[] lastState) {
-        while (frame < CurrentState.Length) {
+        while (frame < CurrentState.Length - 1) {
             yield return null;
         }
         frame = 0;

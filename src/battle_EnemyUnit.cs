@@ -125,9 +125,10 @@ public void OnTurnUpdate () {
 		if (Unit.Type == gemType.earth && u.Type == gemType.fire){
 			dmg += dmg*.3f;
 		}
+		takeDamage(dmg);
 	}
 	public void takeDamage (float dmg) {
-		if (currentHealth < 0)
+		if (currentHealth <= 0)
 			return;
 
 

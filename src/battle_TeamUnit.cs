@@ -148,6 +148,7 @@ public class battle_TeamUnit : MonoBehaviour
             SkillCooldown = Unit.Skill.Cooldown;
 
             SkillActive = false;
+            myTrans.localPosition -= new Vector3(0, 5, 0);
 
             GameManager.self.PlayAudio(6);
 

@@ -53,6 +53,10 @@ public class ms_helper_Banner : MonoBehaviour
         {
             GlobalVals.GAME_isPaused = false;
         }
+        else
+        {
+            EnableOnEnd.SetActive(true);
+        }
 
         uiText.enabled = false;
         background.fillOrigin = (int)UnityEngine.UI.Image.OriginHorizontal.Right;

@@ -154,6 +154,7 @@ namespace Tests
             Assert.Equal(new[] { "..x...", "..x...", "..xxx.", "......", "xxx..." },
                 Break(1.2f, "wewflh", "dfwhwe", "lhwwwf", "wedflh", "eeehwe"));
             Assert.Equal(2, BoardManager.comboCount);
+            Assert.Equal(95.625f, BattleManager.self.battle_teamUnits[0].AttackValue); // five water gems, the crossing one once
             EndOfTurn();
             Assert.All(Gems(), gem => Assert.NotNull(gem));
             Play.NoErrors();
@@ -203,6 +204,13 @@ namespace Tests
             Assert.Equal(bar.game_maxHealth - first.Unit.atk_points * 2 * 0.5f, bar.game_currentHealth);
             Assert.Equal(first.Unit.attackRate, first.MovesTillAttack);
 
+            float health = first.currentHealth;
+            first.takeDamage(10, battle.battle_teamUnits[1].Unit);
+            Assert.Equal(health - 10, first.currentHealth);
+            GameObject end = new GameObject("End");
+            end.SetActive(false);
+            battle.uiText_Battles.EnableOnEnd = end;
+
             int coins = ms_Rewards.CoinsFound, exp = (int)ms_Rewards.ExpEarned;
             BattleManager.CardFindChance = 100;
             first.takeDamage(first.currentHealth);
@@ -214,6 +222,7 @@ namespace Tests
             second.takeDamage(second.currentHealth);
             Assert.Single(ms_Rewards.foundUnits);
             Play.Until(() => battle.game_currentBattle == 2, "the second wave");
+            Play.Until(() => end.activeSelf, "the wave banner's end");
             Play.NoErrors();
         }
 
@@ -442,6 +451,23 @@ namespace Tests
             EndOfTurn(true);
             Play.Wait(1);
             Assert.Equal(battle.game_HealthBar.game_maxHealth - enemy.Unit.atk_points * 2 * 0.5f, battle.game_HealthBar.game_currentHealth);
+        }
+
+        // A CurveTo of half a second reaches its end.
+        [Fact]
+        public void ACurveOfAnyDurationEndsAtItsEnd() => Sandbox.Run(Curve);
+
+        static void Curve()
+        {
+            GameObject mover = new GameObject("Mover"), end = new GameObject("End");
+            mover.SetActive(false);
+            end.transform.localPosition = new Vector3(100, 0, 0);
+            CurveTo curve = mover.AddComponent<CurveTo>();
+            (curve.StartTrans, curve.EndTrans, curve.Duration) = (new GameObject("Start").transform, end.transform, 0.5f);
+            (curve.CurveX, curve.CurveY, curve.CurveZ) = (new AnimationCurve(), new AnimationCurve(), AnimationCurve.Linear(0, 0, 1, 1));
+            mover.SetActive(true);
+            Play.Wait(1);
+            Assert.Equal(100f, mover.transform.localPosition.x);
         }
 
         // --- helpers ---

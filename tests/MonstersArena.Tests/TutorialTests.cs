@@ -225,6 +225,11 @@ namespace Tests
             user.Save(DatabaseManager.m_saveFileName);
 
             Play.Start(folder);
+            Play.Until(() => Speech.text.Contains("A new chapter") && !ConversationManager.IsTalking, "Naomi");
+            avatar_naomi naomi = ConversationManager.Instance.GetComponentInChildren<avatar_naomi>();
+            naomi.SetState(avatar_state.winking, 60, true); // once, then back to blinking
+            Play.Wait(1);
+            Assert.Contains(naomi.Avatar.sprite, naomi.Blinking);
             Say("A new chapter");
             Tutorial[] tutorials = ConversationManager.Instance.GetTutorials;
             Assert.Equal(Enumerable.Range(0, 7), tutorials.Select(tutorial => tutorial.TutorialNumber));
