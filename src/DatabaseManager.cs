@@ -170,10 +170,10 @@ public class DatabaseManager : MonoBehaviour
     {
         ChosenLeader = (int)Enums.MasterID.NONE; 
         currentUser.AddProperty("SaveData_CurrentTeam", "-1|-1|-1|-1|-1|");
-        currentUser.AddProperty("RewardDate", System.DateTime.Now.AddDays(1).ToLongDateString());
+        currentUser.AddProperty("RewardDate", ServerCommunication.CurrentDateTime.AddDays(1).ToLongDateString());
         currentUser.AddProperty("DaysLogged", 1);
-        currentUser.AddProperty("LastStaminaUpdateTime", ServerCommunication.CurrentDateTime.ToLongTimeString());
-        currentUser.AddProperty("NextDiamondDateTime", ServerCommunication.CurrentDateTime.ToLongTimeString());
+        currentUser.AddProperty("LastStaminaUpdateTime", ServerCommunication.CurrentDateTime.ToString("o"));
+        currentUser.AddProperty("NextDiamondDateTime", ServerCommunication.CurrentDateTime.ToString("o"));
         currentUser.AddProperty("ExpEarned", 0);
         currentUser.AddProperty("Diamonds", 0);
         currentUser.AddProperty("Level", 1);

@@ -79,7 +79,7 @@ public class ms_AdRewardTracker : MonoBehaviour
         ShopFreeDiamondButton.gameObject.SetActive(false);
         GlobalVals.FreeDiamondAvailable = false;
 
-        DatabaseManager.currentUser.AddProperty("NextDiamondDateTime", ServerCommunication.CurrentDateTime.AddSeconds(GlobalVals.FreeDiamondHourlyRate).ToLongTimeString());
+        DatabaseManager.currentUser.AddProperty("NextDiamondDateTime", ServerCommunication.CurrentDateTime.AddSeconds(GlobalVals.FreeDiamondHourlyRate).ToString("o"));
 
         SaveReward();
     }

@@ -23,6 +23,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 	public GameObject uiPop_Restored;
 	public Text uiLabel_Stamina;
     private int m_minToRecharge = 10;
+    private Coroutine m_updateStamina;
 
 	private int GetStamina()
 	{
@@ -44,7 +45,9 @@ public class ms_StaminaTracker : MonoBehaviour {
 		if (!DatabaseManager.currentUser.ContainsProperty("Stamina")){
 			CurrentStamina = MaxStamina;
 		}
-		else if (DatabaseManager.currentUser.ContainsProperty("LastStaminaUpdateTime"))
+		else if (!DatabaseManager.currentUser.ContainsProperty("LastStaminaUpdateTime"))
+			DatabaseManager.currentUser.GetProperty("Stamina" , out CurrentStamina);
+		else
 		{
 			bool staminaGained = false;
 			DatabaseManager.currentUser.GetProperty("Stamina" , out CurrentStamina);
@@ -76,13 +79,14 @@ public class ms_StaminaTracker : MonoBehaviour {
 			if(staminaGained)
 			{
 				lastDate = ServerCommunication.CurrentDateTime;
-				DatabaseManager.currentUser.AddProperty("LastStaminaUpdateTime" , ServerCommunication.CurrentDateTime.ToLongTimeString());
+				DatabaseManager.currentUser.AddProperty("LastStaminaUpdateTime" , ServerCommunication.CurrentDateTime.ToString("o"));
 			}
 		}
 		
 		SaveStamina();
-		StopCoroutine ("UpdateStamina");
-		StartCoroutine (UpdateStamina(lastDate));
+		if (m_updateStamina != null)
+			StopCoroutine (m_updateStamina);
+		m_updateStamina = StartCoroutine (UpdateStamina(lastDate));
 	}
 
 	void OnEnable()
@@ -95,8 +99,9 @@ public class ms_StaminaTracker : MonoBehaviour {
 			if(timeString.Length >= 3)
 				lastDate = System.DateTime.Parse(timeString);
 			
-			StopCoroutine ("UpdateStamina");
-			StartCoroutine (UpdateStamina(lastDate));
+			if (m_updateStamina != null)
+				StopCoroutine (m_updateStamina);
+			m_updateStamina = StartCoroutine (UpdateStamina(lastDate));
 		}
 	}
 
@@ -105,7 +110,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 		DatabaseManager.currentUser.AddProperty ("Stamina" , CurrentStamina);
         if (CurrentStamina < MaxStamina)
         {
-            NotificationManager.self.SetStaminaFullNotification((MaxStamina - CurrentStamina) * 10 * 60);
+            NotificationManager.self.SetStaminaFullNotification((MaxStamina - CurrentStamina + GetStamina() - 1) / GetStamina() * 10 * 60);
         }
 		DatabaseManager.self.UpdateUserProfile ();
 	}
@@ -121,7 +126,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 				System.TimeSpan difference = ServerCommunication.CurrentDateTime.Subtract(oldDate);
 				if(difference.TotalMinutes >= m_minToRecharge)
 				{
-					for(int i=0; i<(int)difference.TotalMinutes; i += m_minToRecharge)
+					for(int i=m_minToRecharge; i<=(int)difference.TotalMinutes; i += m_minToRecharge)
 					{
 						CurrentStamina +=  GetStamina();
 						if(CurrentStamina > MaxStamina){
@@ -129,8 +134,8 @@ public class ms_StaminaTracker : MonoBehaviour {
 							break;
 						}		
 					}
-					oldDate = ServerCommunication.CurrentDateTime;
-					DatabaseManager.currentUser.AddProperty("LastStaminaUpdateTime" , ServerCommunication.CurrentDateTime.ToLongTimeString());
+					oldDate = oldDate.AddMinutes((int)difference.TotalMinutes / m_minToRecharge * m_minToRecharge);
+					DatabaseManager.currentUser.AddProperty("LastStaminaUpdateTime" , oldDate.ToString("o"));
 					SaveStamina ();
 				}
 				

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Ads;
 using Billing;
@@ -37,7 +38,9 @@ namespace Tests
             Play.Until(() => tracker.uiLabel_Stamina.text == "19 / 49", "the stamina label");
             Assert.Equal(19f / 49f, tracker.StaminaBar.fillAmount, 4);
             Assert.Equal(19, SavedInt("Stamina"));
-            Assert.Equal(30 * 10 * 60, LocalNotifications.Scheduled[3].Seconds);
+            Play.Saved().GetProperty("LastStaminaUpdateTime", out string last);
+            Assert.InRange((DateTime.Now - DateTime.Parse(last, null, DateTimeStyles.NoCurrentDateDefault)).TotalMinutes, 0, 1); // its day too
+            Assert.Equal(10 * 10 * 60, LocalNotifications.Scheduled[3].Seconds); // 30 to go, 3 every 10 minutes
 
             // a refill from the shop
             Play.Click(ms_PageController.self.MenuLower.gameObject, "Menu_Shop");
@@ -104,6 +107,21 @@ namespace Tests
         {
             Sandbox.Run(StaminaSteps);
             Sandbox.Run(StaminaCap);
+        }
+
+        [Fact]
+        public void AStoredStaminaWithoutItsTimeIsKept() => Sandbox.Run(StaminaWithoutTime);
+
+        static void StaminaWithoutTime()
+        {
+            Play.Start(Veteran(0, 0, user =>
+            {
+                user.AddProperty("Stamina", 10);
+                user.Properties = user.Properties.FindAll(property => property.Name != "LastStaminaUpdateTime");
+            }));
+            Play.Until(() => ms_StaminaTracker.Instance.uiLabel_Stamina.text == "10 / 49", "the stored stamina", 10);
+            Assert.Equal(10, SavedInt("Stamina"));
+            Play.NoErrors();
         }
 
         static void StaminaSteps()
@@ -244,7 +262,9 @@ namespace Tests
             Assert.False(tracker.ShopFreeDiamondButton.gameObject.activeSelf || tracker.PopInsufficient_FreeDiamond.gameObject.activeSelf);
             User saved = Play.Saved();
             saved.GetProperty("NextDiamondDateTime", out string date);
-            Assert.InRange((DateTime.Parse(date).TimeOfDay - next.TimeOfDay).Duration().TotalSeconds, 0, 5);
+            Assert.InRange((DateTime.Parse(date, null, DateTimeStyles.NoCurrentDateDefault) - next).Duration().TotalSeconds, 0, 5);
+            Play.Wait(11);
+            Assert.False(GlobalVals.FreeDiamondAvailable);
             Play.NoErrors();
         }
 
