@@ -277,8 +277,11 @@ public class ms_BattleData : MonoBehaviour {
         string _missionsProgressAvailable;
         DatabaseManager.currentUser.GetProperty("missionsProgressAvailableNetwork", out _missionsProgressAvailable);
 
-        string[] missionProgress_Completed = _missionsProgressCompleted.Split(new char[] {"|"[0]});
-        string[] missionProgress_Available = _missionsProgressAvailable.Split(new char[] { "|"[0] });
+        string[] missionProgress_Completed = _missionsProgressCompleted.Split(new char[] {"|"[0]}, StringSplitOptions.RemoveEmptyEntries);
+        string[] missionProgress_Available = _missionsProgressAvailable.Split(new char[] { "|"[0] }, StringSplitOptions.RemoveEmptyEntries);
+        // a save from shorter mission tables: the missions it lacks read as null, neither available nor complete
+        Array.Resize(ref missionProgress_Completed, AllMainMissions.Count + AllSideMissions.Count);
+        Array.Resize(ref missionProgress_Available, AllMainMissions.Count + AllSideMissions.Count);
 
         string[] chapters = _chaptersUnlocked.Split(new char[] { "|"[0] });
         int switcher = 0;

@@ -129,6 +129,7 @@ public class ms_Missions : MonoBehaviour {
             {
                 Destroy(go);
             }
+            CurrentMissions.Clear();
 
             chapters.SetActive(false);
             missions.SetActive(true);
@@ -179,7 +180,7 @@ public class ms_Missions : MonoBehaviour {
         {
             List<ChapterMission> missions = ms_BattleData.AllMainMissions.FindAll((ChapterMission x) => { return x.chapterId == GlobalVals.game_current_chapter; });
 
-            if (missions != null)
+            if (missions.Count > 0)
             {
 
                 ChapterName.text = "Location " + IntegerToRomanNumeral(GlobalVals.game_current_chapter);
@@ -205,7 +206,7 @@ public class ms_Missions : MonoBehaviour {
         {
             List<ChapterMission> missions = ms_BattleData.AllSideMissions.FindAll((ChapterMission x) => { return x.chapterId == GlobalVals.game_current_chapter; });
 
-            if (missions != null)
+            if (missions.Count > 0)
             {
 
                 ChapterName.text = "Location " + IntegerToRomanNumeral(GlobalVals.game_current_chapter);

@@ -269,7 +269,8 @@ public class ms_Rewards : MonoBehaviour
                     m.isComplete = true;
 
                     var mNxt = ms_BattleData.AllMainMissions.Find(x => x.missionId == GlobalVals.game_current_mission + 1);
-                    mNxt.isAvailable = true;
+                    if (mNxt != null)
+                        mNxt.isAvailable = true;
 
                     //Hack Award diamonds every 5 missions
                     if (GlobalVals.game_current_mission % 5 == 0)
@@ -285,7 +286,8 @@ public class ms_Rewards : MonoBehaviour
                     s.isComplete = true;
 
                     var sNxt = ms_BattleData.AllSideMissions.Find(x => x.missionId == GlobalVals.game_current_mission + 1);
-                    sNxt.isAvailable = true;
+                    if (sNxt != null)
+                        sNxt.isAvailable = true;
 
                     //Hack Award diamonds every 5 missions
                     if (GlobalVals.game_current_mission % 5 == 0)
