@@ -52,8 +52,8 @@ public class Master
     public Master(int id, string menuIconName, string gameIconName, string name, string sex, string type, int level, int maxLevel, string skill, int priceCoins, int priceDiamonds, int atk_bonus, int hit_bonus, bool wasBought)
     {
         this.iD = id;
-        this.gameIconName = menuIconName;
-        this.menuIconName = gameIconName;
+        this.gameIconName = gameIconName;
+        this.menuIconName = menuIconName;
         this.menuIcon = null;
         this.gameIcon = null;
         this.typeIcon = LoadAssetBundles.Instance.GetIconFromBundles(type.ToString());

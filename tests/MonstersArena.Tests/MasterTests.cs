@@ -18,6 +18,8 @@ namespace Tests
             ms_master_panel shown = panel.GetComponent<ms_master_panel>();
             Assert.Equal(("Marin", "WATER", "2", "50/408"), (shown.Name.text, shown.ExpertiseValue.text, shown.LvLinfo.text, shown.XPinfo.text));
             Assert.Equal("W-Aura", shown.skillUnit_Name.text);
+            Master marin = MastersManager.Instance.currentMaster;
+            Assert.Equal(("master_water_m1", "portrait_water_m1"), (marin.gameIconName, marin.menuIconName));
 
             Play.Click(panel, "ChangeMaster");
             Assert.False(panel.activeSelf);
