@@ -72,10 +72,12 @@ public class menScript_TeamEdit : MonoBehaviour
         {
             if (UnitManager.units_Current[i] != null)
             {
-                if (leaderSkillName == "Dragon Rage") { UnitManager.units_Current[i].atk_points *= 2; }
-                else if (leaderSkillName == "Beast Master") { UnitManager.units_Current[i].hit_points *= 2; }
-                else if (leaderSkillName == "Human Wrath") { UnitManager.units_Current[i].atk_points *= 1.5f; }
-                else if (leaderSkillName == "Ancestral Fury") { UnitManager.units_Current[i].atk_points *= 1.5f; }
+                float atk = UnitManager.units_Current[i].atk_points;
+                float unitHp = UnitManager.units_Current[i].hit_points;
+                if (leaderSkillName == "Dragon Rage") { atk *= 2; }
+                else if (leaderSkillName == "Beast Master") { unitHp *= 2; }
+                else if (leaderSkillName == "Human Wrath") { atk *= 1.5f; }
+                else if (leaderSkillName == "Ancestral Fury") { atk *= 1.5f; }
 
                 teamAvatars[i].enabled = true;
                 teamAvatars[i].sprite = UnitManager.units_Current[i].GetMenuIcon();
@@ -85,7 +87,7 @@ public class menScript_TeamEdit : MonoBehaviour
                 teamRoster[i].image.sprite = UnitManager.units_Current[i].GetGameIcon();
                 teamRoster[i].label.text = (UnitManager.units_Current[i].Level).ToString();
 
-                hp += UnitManager.units_Current[i].hit_points;
+                hp += unitHp;
                 switch (UnitManager.units_Current[i].Type)
                 {
                     case gemType.darkness:
@@ -95,7 +97,7 @@ public class menScript_TeamEdit : MonoBehaviour
                             {
                                 multiplier = 1.5f;
                             }
-                            darkness += UnitManager.units_Current[i].atk_points * multiplier;
+                            darkness += atk * multiplier;
                             break;
                         }
                     case gemType.earth:
@@ -105,7 +107,7 @@ public class menScript_TeamEdit : MonoBehaviour
                             {
                                 multiplier = 1.5f;
                             }
-                            earth += UnitManager.units_Current[i].atk_points * multiplier;
+                            earth += atk * multiplier;
                             break;
                         }
                     case gemType.fire:
@@ -115,7 +117,7 @@ public class menScript_TeamEdit : MonoBehaviour
                             {
                                 multiplier = 1.5f;
                             }
-                            fire += UnitManager.units_Current[i].atk_points * multiplier;
+                            fire += atk * multiplier;
                             break;
                         }
                     case gemType.light:
@@ -125,7 +127,7 @@ public class menScript_TeamEdit : MonoBehaviour
                             {
                                 multiplier = 1.5f;
                             }
-                            light += UnitManager.units_Current[i].atk_points * multiplier;
+                            light += atk * multiplier;
                             break;
                         }
                     case gemType.water:
@@ -135,7 +137,7 @@ public class menScript_TeamEdit : MonoBehaviour
                             {
                                 multiplier = 1.5f;
                             }
-                            water += UnitManager.units_Current[i].atk_points * multiplier;
+                            water += atk * multiplier;
                             break;
                         }
 

@@ -133,6 +133,15 @@ namespace Tests
             Play.Until(() => content.Find("RemoveTeamUnit(Clone)") != null, "the remove button");
             Play.Click(content.Find("RemoveTeamUnit(Clone)").GetComponent<Button>());
             Assert.Equal("1000|1002|1005|1001|-1|", SavedTeam());
+
+            // a leader skill that doubles the team's health counts once, however often the screen opens
+            UnitManager.units_Current[0].Skill.skill_name = "Beast Master";
+            for (int i = 0; i < 2; i++)
+            {
+                Play.Click(Menu("Manage"), "Team");
+                Play.Wait(0.1f);
+                Assert.Equal(("Beast Master", "480", 60), (edit.leaderSkill_name.text, edit.stat_hp.text, UnitManager.units_Current[0].hit_points));
+            }
             Play.NoErrors();
         }
 
