@@ -176,6 +176,11 @@ public class BattleManager : MonoBehaviour
 		}
 		
 		if (_current_Units[0] == null) {
+			int slot = Array.IndexOf(_current_Units, UnitManager.inventoryUnits[0]);
+			if (slot > 0) {
+				UnitManager.units_Current[slot] = null;
+				UnitManager.SaveData_CurrentTeam[slot] = -1;
+			}
 			UnitManager.inventoryUnits[0].Skill = UnitManager.Instance.AllSkills.Find(x => x.skill_name == UnitManager.Instance.AllUnits.Find(y => y.unitID == UnitManager.inventoryUnits[0].unitID).Skill.skill_name);
 			UnitManager.units_Current[0] = UnitManager.inventoryUnits[0];
 			UnitManager.SaveData_CurrentTeam[0] = UnitManager.inventoryUnits[0].inventoryID;

@@ -172,6 +172,12 @@ public class CharactersScreen : MonoBehaviour
 
         if (_current_Units[0] == null)
         {
+            int slot = Array.IndexOf(_current_Units, UnitManager.inventoryUnits[0]);
+            if (slot > 0)
+            {
+                _current_Units[slot] = UnitManager.units_Current[slot] = null;
+                UnitManager.SaveData_CurrentTeam[slot] = -1;
+            }
             _current_Units[0] = UnitManager.inventoryUnits[0];
             UnitManager.units_Current[0] = UnitManager.inventoryUnits[0];
             UnitManager.SaveData_CurrentTeam[0] = UnitManager.inventoryUnits[0].inventoryID;

@@ -370,6 +370,13 @@ namespace Tests
             Play.Saved().GetProperty("Coins", out int coins);
             Assert.Equal(400, coins);
             Assert.Equal(new[] { 1, 6, 11, 16 }, SavedUnits());
+
+            // the leader sold: the first unit leads, and leaves its own slot
+            Menu("Characters");
+            Play.Click(OpenUnit(Slot(Characters(), 0)).m_sell);
+            CharactersScreen screen = Characters();
+            Assert.Equal(new int?[] { 1001, null, 1002, 1003, null }, Enumerable.Range(0, 5).Select(i => Slot(screen, i).unit?.inventoryID));
+            Assert.Equal("180", screen.Attributes[0].valueText.text);
             Play.NoErrors();
         }
 
