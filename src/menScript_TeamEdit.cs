@@ -61,6 +61,18 @@ public class menScript_TeamEdit : MonoBehaviour
 
         GlobalVals.unitID_toChange = -1;
 
+        if (UnitManager.units_Current[0] == null)
+        {
+            int slot = System.Array.IndexOf(UnitManager.units_Current, UnitManager.unitData_OwnedUnits[0]);
+            if (slot > 0)
+            {
+                UnitManager.units_Current[slot] = null;
+                UnitManager.SaveData_CurrentTeam[slot] = -1;
+            }
+            UnitManager.units_Current[0] = UnitManager.unitData_OwnedUnits[0];
+            UnitManager.SaveData_CurrentTeam[0] = UnitManager.unitData_OwnedUnits[0].inventoryID;
+        }
+
         uiPortrait_Leader.sprite = UnitManager.units_Current[0].GetGameIcon();
 
         string leaderSkillName = UnitManager.units_Current[0].Skill.skill_name;

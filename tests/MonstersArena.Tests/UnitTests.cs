@@ -377,6 +377,9 @@ namespace Tests
             CharactersScreen screen = Characters();
             Assert.Equal(new int?[] { 1001, null, 1002, 1003, null }, Enumerable.Range(0, 5).Select(i => Slot(screen, i).unit?.inventoryID));
             Assert.Equal("180", screen.Attributes[0].valueText.text);
+            Play.Click(Menu("Manage"), "Team");
+            Play.Wait(0.1f);
+            Assert.Equal("E-Break", Play.Page("TeamEdit").GetComponent<menScript_TeamEdit>().leaderSkill_name.text);
             Play.NoErrors();
         }
 
