@@ -140,10 +140,9 @@ public class menScript_FuseUnits : MonoBehaviour
             if (FillXP >= ExpToNextLevel)
             {
                 int levelOffset = 0;
+                XPforNextLevel = ExpToNextLevel;
                 while (FillXP >= XPforNextLevel)
                 {
-                    // xp cost per level
-                    XPforNextLevel = ((unit_Ingredients[0].unit.Level + levelOffset) * (unit_Ingredients[0].unit.Level + levelOffset) * (100 + (unit_Ingredients[0].unit.Level + levelOffset)));
                     FillXP -= XPforNextLevel;
                     statGain_Lvl++;
 
@@ -152,6 +151,8 @@ public class menScript_FuseUnits : MonoBehaviour
                         break;
                     }
                     levelOffset++;
+                    // xp cost per level
+                    XPforNextLevel = ((unit_Ingredients[0].unit.Level + levelOffset) * (unit_Ingredients[0].unit.Level + levelOffset) * (100 + (unit_Ingredients[0].unit.Level + levelOffset)));
                 }
             }
 
@@ -328,7 +329,7 @@ public class menScript_FuseUnits : MonoBehaviour
             processedUnit.Experience += (int)statGain_XP;
             while (processedUnit.Experience >= processedUnit.ExpForTheNextLevel())
             {
-                processedUnit.Experience -= (int)ExpToNextLevel;
+                processedUnit.Experience -= (int)processedUnit.ExpForTheNextLevel();
             }
 
             // Prepare to delete all the processed ingredients

@@ -247,7 +247,7 @@ namespace Tests
 
         static void FuseLevels()
         {
-            Home(5000, 0, new[] { 1, 6, 4, 9 }, user => { Level(user, 1001, 9); Level(user, 1002, 5); Level(user, 1003, 10); });
+            Home(5000, 0, new[] { 1, 6, 4, 9, 1, 4 }, user => { Level(user, 1001, 9); Level(user, 1002, 5); Level(user, 1003, 10); Level(user, 1005, 3); });
             // a level 5 ingredient gives 1380 XP: three levels for a level 1 base
             menScript_FuseUnits fuse = FuseFromUnitScreen(screen => Slot(screen, 0));
             Ingredient(fuse, 1, screen => Slot(screen, 2));
@@ -266,6 +266,16 @@ namespace Tests
             Assert.Equal(10, level);
             UnitScreen screen10 = Play.Page("UnitName").GetComponent<UnitScreen>();
             Assert.Equal(("MAX LVL 10", false), (screen10.UnitLevel.text, screen10.m_fuseButton.interactable));
+
+            // 330 XP: 41 for level 2, too few for the 408 of level 3; what is left over level 2's own threshold is taken off
+            fuse = FuseFromUnitScreen(screen => Slot(screen, 4));
+            Ingredient(fuse, 1, screen => Grid(screen, 1005));
+            Assert.Equal("1<color=#FD8848FF>+1</color>", fuse.UIL_gainedLvl.text);
+            ConfirmFuse(fuse);
+            Inventory fused = Play.Saved().InventoryList.Find(unit => unit.ID == 1004);
+            fused.GetProperty("Level", out level);
+            fused.GetProperty("Experience", out int exp);
+            Assert.Equal((2, 146), (level, exp));
             Play.NoErrors();
         }
 
