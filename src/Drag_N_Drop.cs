@@ -67,6 +67,9 @@ public class Drag_N_Drop : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         GetComponent<CanvasGroup>().blocksRaycasts = true;
         dragbleUnit.GetComponent<CanvasGroup>().blocksRaycasts = true;
         dragbleUnit.SetActive(false);
-        _icon.sprite = _currentSprite;
+        if (Dropper.dropped)
+            _unitSelecting.Draw();
+        else
+            _icon.sprite = _currentSprite;
     }
 }
