@@ -72,10 +72,7 @@ namespace Host
         {
             AudioClip[] clips = new AudioClip[count];
             for (int i = 0; i < count; i++)
-            {
-                clips[i] = new AudioClip();
-                clips[i].name = name + i;
-            }
+                clips[i] = AudioClip.Create(name + i, 1, 1, 44100, false);
             return clips;
         }
 

@@ -223,7 +223,7 @@ namespace Host
             battles.campaignMainButtons = Chapters(main, "Main");
             battles.campaignSideButtons = Chapters(side, "Side");
             battles.MissionBgm = main.Concat(side).Concat(Battles("TutorialFormat_Missions")).SelectMany(row => new[] { row.Bgm, row.bossBgm })
-                .Distinct().Select(name => { AudioClip clip = new AudioClip(); clip.name = name; return clip; }).ToList();
+                .Distinct().Select(name => AudioClip.Create(name, 1, 1, 44100, false)).ToList();
 
             Image point = B.Image("TutorialMissionPoint", map.transform, false);
             point.GetComponent<RectTransform>().anchoredPosition = new Vector2(x += 300, 0);

@@ -3,8 +3,13 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        /// <summary>Stand-in convenience: a blank placeholder clip (name through Object.name).</summary>
-        public AudioClip() { }
+        AudioClip() { }
+
+        /// <summary>As in Unity, clips are made by this factory; here a blank clip that keeps only its name.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name };
+        }
     }
 
     public class AudioSource : Behaviour
