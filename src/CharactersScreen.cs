@@ -51,6 +51,7 @@ public class CharactersScreen : MonoBehaviour
 
     public void RefreshScreen()
     {
+        StopAllCoroutines();
         OnEnable();
     }
 

@@ -44,7 +44,7 @@ public class UnitSelecting : MonoBehaviour
             if (unit != null && !string.IsNullOrEmpty(unit.Name))
             {
                 base.StopCoroutine("OpenUnitScreenAsync");
-                base.StartCoroutine(OpenUnitScreenAsync());
+                base.StartCoroutine("OpenUnitScreenAsync");
             }
         }
     }

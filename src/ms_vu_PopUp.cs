@@ -62,7 +62,7 @@ public class ms_vu_PopUp : MonoBehaviour {
 		if (Unit.Skill != null)
 		{
 
-			if (Cooldown != null)	Cooldown.text = Unit.attackRate.ToString();
+			if (Cooldown != null)	Cooldown.text = Unit.Skill.Cooldown.ToString();
 
 			if (skillUnit != null)			skillUnit.sprite = Unit.Skill.skill_icon;
 			if (skillUnit_Name != null)		skillUnit_Name.text = Unit.Skill.skill_name;

@@ -18,6 +18,7 @@ public class uiScript_LoadScreen : MonoBehaviour {
 
     public void Show(string t) {
         if (active) return;
+        Label.text = t;
         gameObject.SetActive(true);
         StopAllCoroutines();
         StartCoroutine(OnShow());
