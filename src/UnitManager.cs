@@ -55,6 +55,8 @@ public class UnitManager : MonoBehaviour {
     void OnLevelFinishedLoading(Scene scene, LoadSceneMode mode) {
         if (scene.name != "MainMenu") return;
         m_unitsLoaded = false;
+        AllSkills.Clear();
+        AllUnits.Clear();
 
         GlobalVals.AllSkills = AllSkills;
 

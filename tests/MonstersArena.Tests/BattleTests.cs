@@ -189,7 +189,7 @@ namespace Tests
 
         static void Enemies()
         {
-            BattleManager battle = Battle(3, 0, 1, 9, 1);
+            BattleManager battle = Battle(3, 0, 1, 9, 1, 6);
             battle_HealthBar bar = battle.game_HealthBar;
             battle_EnemyUnit first = battle.battle_enemyUnits[0], second = battle.battle_enemyUnits[1];
             first.ForceCD(2);
