@@ -8,10 +8,10 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 6 (battle) and 7 (skills) of issue 6, and the rules they rest on.</summary>
+    /// <summary>The battle and the skills used in it, and the rules they rest on.</summary>
     public class BattleTests
     {
-        // Job 6: waves from battleFormat (1|2|1, the boss last), victory, back to the menu with the rewards pending.
+        // Waves from battleFormat (1|2|1, the boss last), victory, back to the menu with the rewards pending.
         [Fact]
         public void ABattleIsPlayedWaveByWaveToTheVictory() => Sandbox.Run(Victory);
 
@@ -50,7 +50,7 @@ namespace Tests
             Play.NoErrors();
         }
 
-        // Job 6: an empty bar; continue for a diamond, then without diamonds the buy-diamonds popup, closed: the menu.
+        // An empty bar; continue for a diamond, then without diamonds the buy-diamonds popup, closed: the menu.
         [Fact]
         public void ADefeatIsContinuedForADiamondOrEndsWithoutOne() => Sandbox.Run(Defeat);
 
@@ -93,7 +93,7 @@ namespace Tests
             Play.NoErrors();
         }
 
-        // Job 7: before its cooldown a member shows its profile; after it, its skill (F-Break) after the confirm popup.
+        // Before its cooldown a member shows its profile; after it, its skill (F-Break) after the confirm popup.
         [Fact]
         public void AMemberUsesItsSkillOnceItsCooldownHasRunOut() => Sandbox.Run(SkillAfterCooldown);
 
@@ -243,7 +243,7 @@ namespace Tests
             Play.NoErrors();
         }
 
-        // Job 7 rules: swap, multi-attack, rage and a big attack (Tsunami, raised by the master's W-Aura) through the popup.
+        // Skill rules: swap, multi-attack, rage and a big attack (Tsunami, raised by the master's W-Aura) through the popup.
         [Fact]
         public void SkillsSwapGemsAndAttack() => Sandbox.Run(AttackSkills);
 
@@ -265,7 +265,7 @@ namespace Tests
             Play.NoErrors();
         }
 
-        // Job 7 rules: time freeze, shield (enemy hits x0.25), invulnerable (no damage), heal.
+        // Skill rules: time freeze, shield (enemy hits x0.25), invulnerable (no damage), heal.
         [Fact]
         public void SkillsProtectAndHealTheTeam() => Sandbox.Run(DefenceSkills);
 
@@ -302,7 +302,7 @@ namespace Tests
             Play.NoErrors();
         }
 
-        // Job 7 rules: parasite (x1.3 damage), venom (half the enemy's attack each turn), leach (15% of the enemies'
+        // Skill rules: parasite (x1.3 damage), venom (half the enemy's attack each turn), leach (15% of the enemies'
         // health each turn), cheat time (the drag timer stops).
         [Fact]
         public void SkillsWeakenTheEnemiesTurnAfterTurn() => Sandbox.Run(TurnSkills);

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The shipped tables, read by the game's own loaders, and the promises the jobs rest on.</summary>
+    /// <summary>The shipped tables, read by the game's own loaders, and the promises the game rests on.</summary>
     public class DataTests
     {
         static ArrayList Table(Type type, string name)

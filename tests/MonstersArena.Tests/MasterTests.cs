@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 20: the master panel, the change-master screen, buying a master with coins or diamonds, using one.</summary>
+    /// <summary>The master panel, the change-master screen, buying a master with coins or diamonds, using one.</summary>
     public class MasterTests
     {
         [Fact]

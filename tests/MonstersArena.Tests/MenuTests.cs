@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Issue 8: stamina, daily rewards, the free diamond, shop purchases, settings, social and register, each from
+    /// Stamina, daily rewards, the free diamond, shop purchases, settings, social and register, each from
     /// the start of a player who has finished the tutorial.
     /// </summary>
     public class MenuTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1-3: first start, choosing a master, the returning player and the save.</summary>
+    /// <summary>The first start, choosing a master, the returning player and the save.</summary>
     public class StartTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 4: the first-time tutorial (ConversationManager's tutorials 0 to 6).</summary>
+    /// <summary>The first-time tutorial (ConversationManager's tutorials 0 to 6).</summary>
     public class TutorialTests
     {
         // ---- helpers ----

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 9-15: team, units list and unit screen, fuse, evolve, sell, summon, inventory size.</summary>
+    /// <summary>The team, units list and unit screen, fuse, evolve, sell, summon, inventory size.</summary>
     public class UnitTests
     {
         // ---- helpers ----
