@@ -150,7 +150,7 @@ public class BoardManager : MonoBehaviour {
 		BlockHideButton(true);
 			for (int i = 0; i < rowCount; i++) {
 				for (int j = 0; j < columnCount; j++) {
-					GameObject myGem = Instantiate (GemTypes[Random.Range(0,GemTypes.Length)], new Vector3(boardXOffset + (i * (1.04f * SlotSizeX)), BoardGem_Yoffset - (j * SlotSizeY), 1f), Quaternion.identity) as GameObject;
+					GameObject myGem = Instantiate (GemTypes[Random.Range(0,GemTypes.Length)], new Vector3(boardXOffset + (i * (1.04f * SlotSizeX)), BoardGem_Yoffset - (j * SlotSizeY), 1f), Quaternion.identity);
 
 					GemScript gemScript = myGem.GetComponent<GemScript>();
 					gemScript.BoardPlace = new Vector2(i, j);
@@ -459,7 +459,7 @@ public class BoardManager : MonoBehaviour {
 			if(ColumnsToReplenish[x] > 0){
 				didJob = true;
 				ColumnsToReplenish[x] -= 1;
-				GameObject myGem = Instantiate (GemTypes[Random.Range(0,GemTypes.Length)], new Vector3(boardXOffset + (x * (1.04f * SlotSizeX)), (float)BoardGem_Yoffset, 1f), Quaternion.identity) as GameObject;
+				GameObject myGem = Instantiate (GemTypes[Random.Range(0,GemTypes.Length)], new Vector3(boardXOffset + (x * (1.04f * SlotSizeX)), BoardGem_Yoffset, 1f), Quaternion.identity);
 				GemScript gemScript = myGem.GetComponent<GemScript>();
 				gemScript.BoardPlace = new Vector2(x, 0);
 				gemScript.GAMEmanager = this.GAMEmanager;

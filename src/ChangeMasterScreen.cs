@@ -51,7 +51,7 @@ public class ChangeMasterScreen : MonoBehaviour
         {
             if (masterInDataBase.masterType == mType)
             {
-                var masterUI = Instantiate(masterUIPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                var masterUI = Instantiate(masterUIPrefab, Vector3.zero, Quaternion.identity);
                 var UI = masterUI.GetComponent<MasterUIShop>();
                 UI.m_MasterPanel = this.m_MasterPanel;
 

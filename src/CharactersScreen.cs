@@ -214,7 +214,7 @@ public class CharactersScreen : MonoBehaviour
             }
             else
             {
-                GameObject newUnit = Instantiate(UnitButtonPrefab) as GameObject;
+                GameObject newUnit = Instantiate(UnitButtonPrefab);
                 newUnit.transform.SetParent(UnitsGrid.transform, false);
                 newUnit.GetComponent<UnitSelecting>().unit = unit;
                 newUnit.GetComponent<UnitSelecting>().Draw();

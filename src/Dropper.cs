@@ -24,21 +24,21 @@ public class Dropper : MonoBehaviour, IDropHandler
         {
             ChangeValue(false, _beingdragggedunitSelecting.unit);
 
-            UnitManager.units_Current[(int)_unitSelecting.idForInventory - 1] = Drag_N_Drop.itemBeingDragged.GetComponent<UnitSelecting>().unit;
+            UnitManager.units_Current[_unitSelecting.idForInventory - 1] = Drag_N_Drop.itemBeingDragged.GetComponent<UnitSelecting>().unit;
             _beingdragggedunitSelecting.unit = _tempUnit;
             _beingdragggedunitSelecting.Draw();
 
             ChangeValue(false, _tempUnit, false);
 
             _unitSelecting.Reset();
-            UnitManager.units_Current[(int)_newunitSelecting.idForInventory - 1] = _tempUnit;
+            UnitManager.units_Current[_newunitSelecting.idForInventory - 1] = _tempUnit;
 
         }
         else if (transform.parent.name == "Panel_Units" && _beingdragggedunitSelecting.transform.parent.name == "Grid_Units")
         {
             _unitSelecting.unit = _beingdragggedunitSelecting.unit;
             _beingdragggedunitSelecting.Draw();
-            UnitManager.units_Current[(int)_unitSelecting.idForInventory - 1] = _unitSelecting.unit;
+            UnitManager.units_Current[_unitSelecting.idForInventory - 1] = _unitSelecting.unit;
             Drag_N_Drop.itemBeingDragged.GetComponent<UnitSelecting>().Reset();
         }
         Drag_N_Drop.itemBeingDragged.GetComponent<CanvasGroup>().blocksRaycasts = true;

@@ -57,9 +57,9 @@ public class GemScript : MonoBehaviour {
 		BOARDmanager.Board[(int)BoardPlace.x, (int)BoardPlace.y] = null;
 		
 		if(count >= 5 && Type != gemType.heart)
-		    myBreakFX = Instantiate(BOARDmanager.GemFx_chain, myTrans.position, Quaternion.identity) as GameObject;
+		    myBreakFX = Instantiate(BOARDmanager.GemFx_chain, myTrans.position, Quaternion.identity);
 		else
-		    myBreakFX = Instantiate(BOARDmanager.GemFx_norm, myTrans.position, Quaternion.identity) as GameObject;
+		    myBreakFX = Instantiate(BOARDmanager.GemFx_norm, myTrans.position, Quaternion.identity);
 		
 		myBreakFX.GetComponentInParent<fxGemBreak>().SetColor(BOARDmanager.GemColors[(int)Type]);
 

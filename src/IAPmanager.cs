@@ -27,7 +27,7 @@ public class IAPmanager : MonoBehaviour
 
         IAPModule IAPModule = SDKModulesManager.GetSDKModule<IAPModule>();
         IAPModule.AddProducts(products);
-        IAPModule.LoadInventory(new Action<bool>(FinishPurchase));
+        IAPModule.LoadInventory(FinishPurchase);
     }
 
     public static IAPmanager Instance { get; private set; }
@@ -43,7 +43,7 @@ public class IAPmanager : MonoBehaviour
     {
         FinishPurchase(false);
         IAPModule iapmodule = SDKModulesManager.GetSDKModule<IAPModule>();
-        iapmodule.PurchaseProduct(GetID(iap), new Action<string>(UnlockContentForProduct));
+        iapmodule.PurchaseProduct(GetID(iap), UnlockContentForProduct);
     }
 
     private string GetID(IAPbutton idb)

@@ -14,7 +14,7 @@ public class Scaler : MonoBehaviour {
 		ScreenWidth  = Screen.width;
 		ScreenHeight = Screen.height;
 
-		Aspect = (float)ScreenWidth / (float)ScreenHeight;
+		Aspect = ScreenWidth / ScreenHeight;
 
 		ContentHolder.localScale = new Vector3(ContentHolder.localScale.x*Aspect, ContentHolder.localScale.y*Aspect ,ContentHolder.localScale.z);
 	}

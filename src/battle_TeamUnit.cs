@@ -459,13 +459,13 @@ public class battle_TeamUnit : MonoBehaviour
                 if (enemy.currentHealth <= 0)
                     continue;
 
-                GameObject obj = (GameObject)Instantiate(attackEffect[(int)Unit.Type], myTrans.position, Quaternion.identity);
+                GameObject obj = Instantiate(attackEffect[(int)Unit.Type], myTrans.position, Quaternion.identity);
                 obj.GetComponent<attackEffect>().init(enemy, this, AttackValue , fx);
             }
         }
         else
         {
-            GameObject obj = (GameObject)Instantiate(attackEffect[(int)Unit.Type], myTrans.position, Quaternion.identity);
+            GameObject obj = Instantiate(attackEffect[(int)Unit.Type], myTrans.position, Quaternion.identity);
             obj.GetComponent<attackEffect>().init(eUnit, this, AttackValue , fx);
         }
 

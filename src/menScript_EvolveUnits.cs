@@ -145,7 +145,7 @@ public class menScript_EvolveUnits : MonoBehaviour
         UnitManager.Instance.UpdateInventory();
 
         GlobalVals.CoinsFound -= GlobalVals.Val_EvolutionCost;
-        GoogleAnalyticsV4.instance.LogEvent("Coins", "Spent", "Evolution", (long)GlobalVals.Val_EvolutionCost);
+        GoogleAnalyticsV4.instance.LogEvent("Coins", "Spent", "Evolution", GlobalVals.Val_EvolutionCost);
         GoogleAnalyticsV4.instance.LogEvent("Units", "Evolution", unit_Base.Name, 0);
 
         DatabaseManager.self.UpdateUserProfile();

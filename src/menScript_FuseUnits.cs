@@ -369,7 +369,7 @@ public class menScript_FuseUnits : MonoBehaviour
 
             if (ConversationManager.TutorialCompleted)
                 GlobalVals.CoinsFound -= Val_FusionCost;
-            GoogleAnalyticsV4.instance.LogEvent("Coins", "Spent", "Fusion", (long)Val_FusionCost);
+            GoogleAnalyticsV4.instance.LogEvent("Coins", "Spent", "Fusion", Val_FusionCost);
             GoogleAnalyticsV4.instance.LogEvent("Units", "Fusion", processedUnit.Name, 0);
             UnitManager.Instance.UpdateUnit(processedUnit);
 

@@ -108,7 +108,7 @@ public class menScript_SummonUnit : MonoBehaviour
                 // Give the player the first shuffled unit they can get
                 newUnit = UnitManager.AddUnitToInventory(newUnit);
                 GlobalVals.Diamonds -= Choice.Cost;
-                GoogleAnalyticsV4.instance.LogEvent("Diamonds", "Spent", "Summon", (long)Choice.Cost);
+                GoogleAnalyticsV4.instance.LogEvent("Diamonds", "Spent", "Summon", Choice.Cost);
                 GoogleAnalyticsV4.instance.LogEvent("Units", "Summon", newUnit.Name, 0);
                 UnitManager.SetUnitData();
                 UnitScreen.UNIT_ID = newUnit.inventoryID;

@@ -185,7 +185,7 @@ public class ms_Missions : MonoBehaviour {
 
                 ChapterName.text = "Location " + IntegerToRomanNumeral(GlobalVals.game_current_chapter);
 
-                GameObject go = (GameObject)Instantiate(ChapterButton, Vector3.zero, Quaternion.identity);
+                GameObject go = Instantiate(ChapterButton, Vector3.zero, Quaternion.identity);
                 go.transform.SetParent(ChapterButton.transform.parent, false);
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;
@@ -211,7 +211,7 @@ public class ms_Missions : MonoBehaviour {
 
                 ChapterName.text = "Location " + IntegerToRomanNumeral(GlobalVals.game_current_chapter);
 
-                GameObject go = (GameObject)Instantiate(ChapterButton, Vector3.zero, Quaternion.identity);
+                GameObject go = Instantiate(ChapterButton, Vector3.zero, Quaternion.identity);
                 go.transform.SetParent(ChapterButton.transform.parent, false);
                 go.transform.localScale = Vector3.one;
                 go.transform.localPosition = Vector3.zero;
@@ -247,7 +247,7 @@ public class ms_Missions : MonoBehaviour {
                 foreach (ChapterMission mission in missions)
                 {
                     currentBD = ms_BattleData.battleData_AllMainBattles.ToArray().ToList().Find((object x) => { return (x as battleData).missionID == mission.missionId; }) as battleData;
-                    GameObject go = (GameObject)Instantiate(MissionButton, Vector3.zero, Quaternion.identity);
+                    GameObject go = Instantiate(MissionButton, Vector3.zero, Quaternion.identity);
                     go.transform.SetParent(MissionButton.transform.parent, false);
                     CurrentMissions.Add(go);
                     ms_MissionButton missionBtn = go.GetComponent<ms_MissionButton>();
@@ -283,7 +283,7 @@ public class ms_Missions : MonoBehaviour {
                     currentBD = ms_BattleData.battleData_AllSideBattles.ToArray().ToList().Find((object x) => { return (x as battleData).missionID == mission.missionId; }) as battleData;
                     if (currentBD != null)
                     {
-                        GameObject go = (GameObject)Instantiate(MissionButton, Vector3.zero, Quaternion.identity);
+                        GameObject go = Instantiate(MissionButton, Vector3.zero, Quaternion.identity);
                         go.transform.SetParent(MissionButton.transform.parent, false);
                         CurrentMissions.Add(go);
                         ms_MissionButton missionBtn = go.GetComponent<ms_MissionButton>();

@@ -96,7 +96,7 @@ public class ms_Rewards : MonoBehaviour
                 XP += spd;
                 ExpEarned -= spd;
 
-                ExpBar.fillAmount = (float)XP / (float)ExpToNextLevel;
+                ExpBar.fillAmount = XP / ExpToNextLevel;
                 yield return null;
             }
 
@@ -119,7 +119,7 @@ public class ms_Rewards : MonoBehaviour
         }
 
         if (ExpToNextLevel > 0)
-            ExpBar.fillAmount = (float)XP / (float)ExpToNextLevel;
+            ExpBar.fillAmount = XP / ExpToNextLevel;
         else
             ExpBar.fillAmount = 1;
 
@@ -192,9 +192,9 @@ public class ms_Rewards : MonoBehaviour
                     var hp = Unit.hit_points;
                     var cost = Unit.Cost;
 
-                    processedUnit.atk_points += (int)((float)(processedUnit.Level / 2) * UnityEngine.Random.Range(atk * 0.075f, atk * 0.1f));
-                    processedUnit.hit_points += (int)((float)(processedUnit.Level / 2) * UnityEngine.Random.Range(hp * 0.075f, hp * 0.1f));
-                    processedUnit.Cost += (int)((float)(processedUnit.Level / 2) * UnityEngine.Random.Range(cost * 0.075f, cost * 0.1f));
+                    processedUnit.atk_points += (int)((processedUnit.Level / 2) * UnityEngine.Random.Range(atk * 0.075f, atk * 0.1f));
+                    processedUnit.hit_points += (int)((processedUnit.Level / 2) * UnityEngine.Random.Range(hp * 0.075f, hp * 0.1f));
+                    processedUnit.Cost += (int)((processedUnit.Level / 2) * UnityEngine.Random.Range(cost * 0.075f, cost * 0.1f));
 
                     if (processedUnit.Level >= processedUnit.MaxLevel)
                     {
