@@ -57,7 +57,6 @@ public class AlphaTo : MonoBehaviour
         yield return new WaitForSeconds(Delay);
 
         float Perc = 0;
-        float scale = 0;
 
         while (Perc < Duration)
         {
@@ -84,7 +83,6 @@ public class AlphaTo : MonoBehaviour
         yield return new WaitForSeconds(Delay);
 
         float Perc = Duration;
-        float scale = 0;
 
         while (Perc > 0)
         {
@@ -136,8 +134,6 @@ public class CurveTo : MonoBehaviour
     {
         float Perc = 0;
         Vector3 endPos = Vector3.zero;
-        float curveX = 0;
-        float curveY = 0;
 
         while (Perc < 1)
         {
@@ -193,7 +189,6 @@ public class FillTo : MonoBehaviour
         yield return new WaitForSeconds(Delay);
 
         float Perc = 0;
-        float scale = 0;
 
         while (Perc < Duration)
         {
@@ -212,7 +207,6 @@ public class FillTo : MonoBehaviour
         yield return new WaitForSeconds(Delay);
 
         float Perc = Duration;
-        float scale = 0;
 
         while (Perc > 0)
         {
@@ -337,7 +331,6 @@ public class MoveTo : MonoBehaviour
         RectTransform transf = GetComponent<RectTransform>();
 
         float Perc = 0;
-        float scale = 0;
 
         while (Perc < Duration)
         {
@@ -358,7 +351,6 @@ public class MoveTo : MonoBehaviour
         RectTransform transf = GetComponent<RectTransform>();
 
         float Perc = Duration;
-        float scale = 0;
 
         while (Perc > 0)
         {
@@ -415,7 +407,6 @@ public class ScaleTo : MonoBehaviour
         _lerpStartTime = Time.time;
 
         float Perc = 0;
-        float scale = 0;
 
         while (Perc < Duration)
         {
@@ -440,7 +431,6 @@ public class ScaleTo : MonoBehaviour
         _lerpStartTime = Time.time;
 
         float Perc = Duration;
-        float scale = 0;
 
         while (Perc > 0)
         {
@@ -483,7 +473,6 @@ public class ShakeFor : MonoBehaviour
     IEnumerator Shake()
     {
         float Perc = Duration;
-        float scale = 0;
 
         while (Perc > 0)
         {

@@ -48,10 +48,7 @@ public class IAPmanager : MonoBehaviour
 
     private string GetID(IAPbutton idb)
     {
-        string ID = string.Empty;
-        ID = idb.itemID_Standalone;
-
-        return ID;
+        return idb.itemID_Standalone;
     }
 
     private void FinishPurchase(bool value)

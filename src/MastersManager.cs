@@ -94,11 +94,11 @@ public class MastersManager : MonoBehaviour
             newSkill.skill_icon = Resources.Load<Sprite>("FakemonSkills/" + tempSkill.skill_icon);
             newSkill.skill_name = tempSkill.skill_name;
             newSkill.skill_description = tempSkill.skill_description;
-            newSkill.LeaderSkill = (tempSkill.LeaderSkill == "yes") ? newSkill.LeaderSkill = true : newSkill.LeaderSkill = false;
+            newSkill.LeaderSkill = tempSkill.LeaderSkill == "yes";
             newSkill.TeamRaceAffected = (Race)Enum.Parse(typeof(Race), tempSkill.TeamRaceAffected);
             newSkill.TeamTypeAffected = (gemType)Enum.Parse(typeof(gemType), tempSkill.TeamTypeAffected);
             newSkill.EnemyTypeAffected = (gemType)Enum.Parse(typeof(gemType), tempSkill.EnemyTypeAffected);
-            newSkill.TargetAllEnemies = (tempSkill.TargetAllEnemies == "yes") ? newSkill.TargetAllEnemies = true : newSkill.TargetAllEnemies = false;
+            newSkill.TargetAllEnemies = tempSkill.TargetAllEnemies == "yes";
             newSkill.AttacksNumber = tempSkill.AttacksNumber;
             newSkill.Cooldown = tempSkill.Cooldown;
             newSkill.Team_BonusDamage = tempSkill.Team_BonusDamage;

@@ -19,7 +19,6 @@ public class SpinFor : MonoBehaviour {
     }
     IEnumerator Spin() {
         float Perc = 0f;
-        float scale = 0f;
         float accel = 0f;
         float accelPerc = 0f;
         while (Perc < Duration || loop) {

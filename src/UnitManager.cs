@@ -70,11 +70,11 @@ public class UnitManager : MonoBehaviour {
             newSkill.skill_icon = allSkills_sprites.Find(item => item.name == skill.skill_icon);
             newSkill.skill_name = skill.skill_name;
             newSkill.skill_description = skill.skill_description;
-            newSkill.LeaderSkill = skill.LeaderSkill == "yes" ? true : false;
+            newSkill.LeaderSkill = skill.LeaderSkill == "yes";
             newSkill.TeamRaceAffected = (Race)Enum.Parse(typeof(Race), skill.TeamRaceAffected);
             newSkill.TeamTypeAffected = (gemType)Enum.Parse(typeof(gemType), skill.TeamTypeAffected);
             newSkill.EnemyTypeAffected = (gemType)Enum.Parse(typeof(gemType), skill.EnemyTypeAffected);
-            newSkill.TargetAllEnemies = skill.TargetAllEnemies == "yes" ? true : false;
+            newSkill.TargetAllEnemies = skill.TargetAllEnemies == "yes";
             newSkill.AttacksNumber = skill.AttacksNumber;
             newSkill.Cooldown = skill.Cooldown;
             newSkill.Team_BonusDamage = skill.Team_BonusDamage;

@@ -171,7 +171,6 @@ public class ms_Rewards : MonoBehaviour
                     continue;
                 }
 
-                monsterUnit baseUnit = UNITmanager.AllUnits.Find(unit => unit.unitID == processedUnit.unitID);
                 ExpToNextLevel = UnitManager.GetNxtLvlXP(processedUnit);
 
                 if (teamExpEarned[i] >= 0)
