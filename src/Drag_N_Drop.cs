@@ -9,7 +9,7 @@ public class Drag_N_Drop : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     public GameObject dragbleUnit;
     public bool isTeamSlot;
     public static int CurrentUsingTeamPosition;
-    RectTransform rectTransform2;
+    RectTransform dragbleUnitRect;
     UnitSelecting _unitSelecting;
     Image _icon;
     Sprite _currentSprite;
@@ -33,7 +33,7 @@ public class Drag_N_Drop : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
         itemBeingDragged = gameObject;
         startPostition = transform.position;
         GetComponent<CanvasGroup>().blocksRaycasts = false;
-        rectTransform2 = dragbleUnit.GetComponent<RectTransform>();
+        dragbleUnitRect = dragbleUnit.GetComponent<RectTransform>();
         dragbleUnit.GetComponent<Image>().sprite = _icon.sprite;
         dragbleUnit.SetActive(true);
         dragbleUnit.GetComponent<CanvasGroup>().blocksRaycasts = false;
@@ -52,8 +52,8 @@ public class Drag_N_Drop : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
     {
         if (_unitSelecting.unit == null)
             return;
-        rectTransform2.localPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-        rectTransform2.anchoredPosition3D = new Vector3(rectTransform2.anchoredPosition3D.x, rectTransform2.anchoredPosition3D.y,0);
+        dragbleUnitRect.localPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        dragbleUnitRect.anchoredPosition3D = new Vector3(dragbleUnitRect.anchoredPosition3D.x, dragbleUnitRect.anchoredPosition3D.y,0);
     }
     public void OnEndDrag(PointerEventData eventData)
     {

@@ -48,8 +48,8 @@ public class GlobalVals : MonoBehaviour
 
     public static long GetGMTInMS()
     {
-        System.TimeSpan test =  System.DateTime.Now.ToUniversalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        return (long)test.TotalMilliseconds;
+        System.TimeSpan sinceEpoch =  System.DateTime.Now.ToUniversalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        return (long)sinceEpoch.TotalMilliseconds;
     }
 
     public static System.DateTime UnixTimeStampToDateTime(double unixTimeStamp)

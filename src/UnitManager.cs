@@ -271,24 +271,24 @@ public class UnitManager : MonoBehaviour {
             inventory.GetProperty("Level", out newUnit.Level);
             inventory.GetProperty("Experience", out newUnit.Experience);
 
-            monsterUnit ss = Instance.AllUnits.Find(unit => unit.unitID == newUnit.unitID);
+            monsterUnit baseUnit = Instance.AllUnits.Find(unit => unit.unitID == newUnit.unitID);
 
             if (newUnit.unitID == -1) continue;
-            newUnit.encounterLevel = ss.encounterLevel;
-            newUnit.avatar_name = ss.avatar_name;
-            newUnit.portrait_name = ss.portrait_name;
-            newUnit.Name = ss.Name;
-            newUnit.Type = ss.Type;
-            newUnit.Class = ss.Class;
-            newUnit.MaxLevel = ss.MaxLevel;
-            newUnit.evolveID = ss.evolveID;
-            newUnit.evolveStage = ss.evolveStage;
+            newUnit.encounterLevel = baseUnit.encounterLevel;
+            newUnit.avatar_name = baseUnit.avatar_name;
+            newUnit.portrait_name = baseUnit.portrait_name;
+            newUnit.Name = baseUnit.Name;
+            newUnit.Type = baseUnit.Type;
+            newUnit.Class = baseUnit.Class;
+            newUnit.MaxLevel = baseUnit.MaxLevel;
+            newUnit.evolveID = baseUnit.evolveID;
+            newUnit.evolveStage = baseUnit.evolveStage;
             newUnit.Skill = AllUnits.Find(unit => unit.unitID == newUnit.unitID).Skill;
 
-            newUnit.attackRate = ss.attackRate;
-            newUnit.unlockChance = ss.unlockChance;
-            newUnit.evolutionMaterials = ss.evolutionMaterials;
-            newUnit.canBeBoss = ss.canBeBoss;
+            newUnit.attackRate = baseUnit.attackRate;
+            newUnit.unlockChance = baseUnit.unlockChance;
+            newUnit.evolutionMaterials = baseUnit.evolutionMaterials;
+            newUnit.canBeBoss = baseUnit.canBeBoss;
 
             newUnit.inventoryInf = inventory;
 

@@ -44,9 +44,9 @@ public class avatar_naomi : MonoBehaviour {
 
     }
 
-    public void SetState(avatar_state state, int rrr, bool once) {
+    public void SetState(avatar_state state, int repeatRange, bool once) {
         frame = 0;
-        repeatRandomRange = rrr;
+        repeatRandomRange = repeatRange;
         if (once) {
             StopAllCoroutines();
             StartCoroutine(ReturnToLastState(CurrentState));

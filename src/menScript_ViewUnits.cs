@@ -136,18 +136,18 @@ public class menScript_ViewUnits : MonoBehaviour
         {
             if (GlobalVals.unitID_toChange != 0)
             {
-                var button2 = GameObject.Instantiate(uiObj_RemoveTeamUnit, Vector3.zero, Quaternion.identity);
-                button2.transform.SetParent(this.transform);
-                button2.transform.localScale = Vector3.one;
+                var removeButton = GameObject.Instantiate(uiObj_RemoveTeamUnit, Vector3.zero, Quaternion.identity);
+                removeButton.transform.SetParent(this.transform);
+                removeButton.transform.localScale = Vector3.one;
 
-                button2.transform.localPosition = Pos;
-                button2.transform.SetParent(uiObj_scrollViewContent, true);
+                removeButton.transform.localPosition = Pos;
+                removeButton.transform.SetParent(uiObj_scrollViewContent, true);
                 Pos.x += holderSize;
 
-                var controller2 = button2.GetComponent<ms_vu_unitButton>();
-                controller2.ViewUnits = this;
-                controller2.FuseUnits = FuseUnits;
-                controller2.EvolveUnits = EvolveUnits;
+                var removeController = removeButton.GetComponent<ms_vu_unitButton>();
+                removeController.ViewUnits = this;
+                removeController.FuseUnits = FuseUnits;
+                removeController.EvolveUnits = EvolveUnits;
             }
         }
 

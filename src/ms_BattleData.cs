@@ -40,11 +40,11 @@ public class ms_BattleData : MonoBehaviour {
     void Awake () {
         Instance = this;
         CSVMap csvbd = new CSVMap(typeof(battleData));
-        var stags = csvbd.loadCsvFromFile("TutorialFormat_Missions");
-        stags.RemoveAt(stags.Count - 1);
+        var tutorialBattles = csvbd.loadCsvFromFile("TutorialFormat_Missions");
+        tutorialBattles.RemoveAt(tutorialBattles.Count - 1);
 
-        BattleDataTutorial1 = stags[0] as battleData;
-        BattleDataTutorial2 = stags[1] as battleData;
+        BattleDataTutorial1 = tutorialBattles[0] as battleData;
+        BattleDataTutorial2 = tutorialBattles[1] as battleData;
     }
 
     public void LoadCampaignData () {

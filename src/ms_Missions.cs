@@ -320,9 +320,9 @@ public class ms_Missions : MonoBehaviour {
 
         List<ms_MissionButton> previousMissions = new List<ms_MissionButton>();
 
-        int graildID = CurrentMissions.FindIndex((GameObject mis) => { return mis != null && mis.GetComponent<ms_MissionButton>() == btn; });
+        int missionIndex = CurrentMissions.FindIndex((GameObject mis) => { return mis != null && mis.GetComponent<ms_MissionButton>() == btn; });
 
-        for (int i = 0; i < graildID; i++) {
+        for (int i = 0; i < missionIndex; i++) {
             if (CurrentMissions[i] != null) {
                 previousMissions.Add(CurrentMissions[i].GetComponent<ms_MissionButton>());
             }
