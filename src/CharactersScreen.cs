@@ -241,7 +241,7 @@ public class CharactersScreen : MonoBehaviour
         }
 
         inventoryUnitsCount = UnitManager.inventoryUnits.Count;
-        Attributes[6].valueText.text = inventoryUnitsCount + "/" + UnitManager.MaxInventorySize;
+        Attributes[(int)Enums.InventoryAttributes.INVENTORY_CAPACITY].valueText.text = inventoryUnitsCount + "/" + UnitManager.MaxInventorySize;
     }
 
     public void RemoveFromInventory(GameObject unit)

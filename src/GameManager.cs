@@ -63,7 +63,7 @@ public class GameManager : MonoBehaviour {
 			member.ActivateSkill();
 		}else{
 			BOARDmanager.HideBoardBy(true);
-			menScript_mainMenu.self.PlayAudio(0);
+			menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 			
 			// POP UP
 			Popup_ViewMember.Unit = member.Unit;

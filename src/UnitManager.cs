@@ -124,7 +124,7 @@ public class UnitManager : MonoBehaviour {
 
     public void SelectPrimaryHero(int ID) {
         DatabaseManager.ChosenLeader = ID;
-        menScript_mainMenu.self.PlayAudio(0);
+        menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 
         if (units_Current == null || units_Current.Length == 0) {
             units_Current = new monsterUnit[5];

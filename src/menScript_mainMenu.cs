@@ -146,7 +146,7 @@ public class menScript_mainMenu : MonoBehaviour
 
     public void SetChapter(int C)
     {
-        self.PlayAudio(0);
+        self.PlayAudio(Enums.audio.Menu);
         GlobalVals.game_current_chapter = C;
         GlobalVals.currentMenu = uiObj_select_mission;
         uiObj_ChapterSelect.SetActive(false);
@@ -156,7 +156,7 @@ public class menScript_mainMenu : MonoBehaviour
 
     public void SetMission(int M, battleData battleData)
     {
-        self.PlayAudio(0);
+        self.PlayAudio(Enums.audio.Menu);
         ms_BattleData.CurrentBattleData = battleData;
         GlobalVals.game_current_mission = M;
         StartCoroutine(ConfirmStartMission());
@@ -236,7 +236,7 @@ public class menScript_mainMenu : MonoBehaviour
 
     public void StartMission()
     {
-        self.PlayAudio(0);
+        self.PlayAudio(Enums.audio.Menu);
         ms_PageController.self.HideMenus(true);
         self.PAGEmanager.menuPage_selectAlly.SetActive(false);
         if (ms_StaminaTracker.CurrentStamina >= ms_BattleData.CurrentBattleData.StaminaCost)
@@ -289,13 +289,13 @@ public class menScript_mainMenu : MonoBehaviour
 
     public void ClosePopup(GameObject popup)
     {
-        self.PlayAudio(0);
+        self.PlayAudio(Enums.audio.Menu);
         popup.SetActive(false);
     }
 
     public void CloseConfirm(int choice)
     {
-        self.PlayAudio(0);
+        self.PlayAudio(Enums.audio.Menu);
         GlobalVals.ConfirmationChoice = choice;
         uiPopup_Confirm.gameObject.SetActive(false);
     }

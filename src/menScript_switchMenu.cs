@@ -19,7 +19,7 @@ public class menScript_switchMenu : MonoBehaviour
         if (ConversationManager.lockSwitchBySelectMissionTwo || !CanSwitch)
             return;
 
-        menScript_mainMenu.self.PlayAudio(0);
+        menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 
         if (menuToDisable == null)
             foreach (GameObject tmp in ms_PageController.self.MenuScreens)
@@ -73,7 +73,7 @@ public class menScript_switchMenu : MonoBehaviour
 
         ConversationManager.SelectingIngredient = false;
 
-        menScript_mainMenu.self.PlayAudio(0);
+        menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 
         if (menuToDisable == null)
             foreach (GameObject tmp in ms_PageController.self.MenuScreens)

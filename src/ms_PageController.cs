@@ -176,7 +176,7 @@ public class ms_PageController : MonoBehaviour {
 
 	public void CloseRewardPopup()
 	{
-		menScript_mainMenu.self.PlayAudio(0);
+		menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 		menuPage_FUSE.SetActive(false);
 		menuPage_EVOLVE.SetActive(false);
 

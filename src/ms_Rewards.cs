@@ -323,7 +323,7 @@ public class ms_Rewards : MonoBehaviour
         if (!ConversationManager.TutorialCompleted)
             ConversationManager.PressedContinueReward();
 
-        menScript_mainMenu.self.PlayAudio(0);
+        menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
         UnitScreen.IS_LOCK_INTERACTIVE = false;
         menScript_mainMenu.self.ResumeMusic();
         UnitManager.SetUnitData();

@@ -110,7 +110,7 @@ public class ms_StaminaTracker : MonoBehaviour {
 		DatabaseManager.currentUser.AddProperty ("Stamina" , CurrentStamina);
         if (CurrentStamina < MaxStamina)
         {
-            NotificationManager.self.SetStaminaFullNotification((MaxStamina - CurrentStamina + GetStamina() - 1) / GetStamina() * 10 * 60);
+            NotificationManager.self.SetStaminaFullNotification((MaxStamina - CurrentStamina + GetStamina() - 1) / GetStamina() * m_minToRecharge * 60);
         }
 		DatabaseManager.self.UpdateUserProfile ();
 	}

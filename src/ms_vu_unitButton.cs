@@ -89,7 +89,7 @@ public class ms_vu_unitButton : Selectable
 
     public void SelectUnit()
     {
-        menScript_mainMenu.self.PlayAudio(0);
+        menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 
         if (GlobalVals.current_inventoryMode == inventoryMode.Editting)
 		{
@@ -143,7 +143,7 @@ public class ms_vu_unitButton : Selectable
 
 	public void RemoveTeamUnit() 
 	{
-		menScript_mainMenu.self.PlayAudio(0);
+		menScript_mainMenu.self.PlayAudio(Enums.audio.Menu);
 
         if (GlobalVals.current_inventoryMode == inventoryMode.Editting)
         {
