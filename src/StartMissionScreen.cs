@@ -46,8 +46,8 @@ public class StartMissionScreen : MonoBehaviour
         foreach (GameObject creep in creepTypes) {
             creep.SetActive(false); }
 
-        creepTypes.Where(creep => creep.name.ToLower() == bd.TypeStrongWeak[0].ToLower()).Select(x => x).ToList()[0].SetActive(true);
-        creepTypes.Where(creep => creep.name.ToLower() == bd.TypeStrongWeak[1].ToLower()).Select(x => x).ToList()[0].SetActive(true);
+        creepTypes.Where(creep => creep.name.ToLower() == bd.TypeStrongWeak[0].ToLower()).ToList()[0].SetActive(true);
+        creepTypes.Where(creep => creep.name.ToLower() == bd.TypeStrongWeak[1].ToLower()).ToList()[0].SetActive(true);
 
         startButton.onClick.RemoveAllListeners();
         startButton.onClick.AddListener(() =>
